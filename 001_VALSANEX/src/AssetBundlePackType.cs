@@ -1,0 +1,8 @@
+namespace VALSANEX
+{
+    public enum AssetBundlePackType
+    {
+        Res,
+        Zip,
+    }
+}

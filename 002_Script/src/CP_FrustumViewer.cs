@@ -1,0 +1,5 @@
+using UnityEngine;
+
+class CP_FrustumViewer : MonoBehaviour
+{
+};

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+class DungeonNPC : MonoBehaviour
+{
+    public int id;
+}

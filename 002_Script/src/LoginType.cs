@@ -1,0 +1,6 @@
+enum LoginType
+{
+    ELT_Normal = 0,
+    ELT_Reconnection = 1,
+    ELT_AutoReconnection = 2,
+}

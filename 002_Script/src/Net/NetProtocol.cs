@@ -1,0 +1,8 @@
+namespace Net
+{
+    public enum NetProtocol
+    {
+        Tcp = 1,
+        Udp = 2
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TiledMap
+{
+    public class TiledDebugDrawer : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+
+public class TiledpropLevelSetter : MonoBehaviour {
+    static int _shaderPropID = -1;
+
+    Renderer _cachedRenderer;
+
+    void OnEnable(){
+        if(_cachedRenderer != null){
+            return;
+        }
+        MeshRenderer aRenderer = GetComponent<MeshRenderer>();
+        if(aRenderer != null){
+            _cachedRenderer = aRenderer;
+
+            if(_shaderPropID == -1){
+                _shaderPropID = Shader.PropertyToID ("_MainTex");
+            }
+        }
+        return;
+    }
+    public void SetNameLevel(int lvl){
+        // ensure that renderer and shader property id is valid
+        if(_cachedRenderer == null || _shaderPropID == -1){
+            return;
+        }
+
+        switch (lvl)
+        {
+            case 1:
+                _cachedRenderer.material.SetTextureOffset (_shaderPropID, new Vector2 (0.0f, 0.0f));
+                break;
+            case 2:
+                _cachedRenderer.material.SetTextureOffset (_shaderPropID, new Vector2 (0.061f, 0.0f));
+                break;
+            case 3:
+                _cachedRenderer.material.SetTextureOffset (_shaderPropID, new Vector2 (0.123f, 0.0f));
+                break;
+            case 4:
+                _cachedRenderer.material.SetTextureOffset (_shaderPropID, new Vector2 (0.184f, 0.0f));
+                break;
+            case 5:
+                _cachedRenderer.material.SetTextureOffset(_shaderPropID, new Vector2(0.0f, -0.063f));
+                break;
+            case 6:
+                _cachedRenderer.material.SetTextureOffset(_shaderPropID, new Vector2(0.062f, -0.063f));
+                break;
+            case 7:
+                _cachedRenderer.material.SetTextureOffset(_shaderPropID, new Vector2(0.125f, -0.063f));
+                break;
+            case 8:
+                _cachedRenderer.material.SetTextureOffset(_shaderPropID, new Vector2(0.187f, -0.063f));
+                break;
+            case 9:
+                _cachedRenderer.material.SetTextureOffset(_shaderPropID, new Vector2(0.25f, -0.063f));
+                break;
+            default:
+                _cachedRenderer.material.SetTextureOffset(_shaderPropID, new Vector2(0.0f, 0.0f));
+                break;
+        }
+    }
+}
