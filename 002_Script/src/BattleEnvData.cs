@@ -145,6 +145,7 @@ public enum BUZHEN_GRID_TYPE {
 public enum BuzhenCamType {
     BCT_DETAIL = 0,
     BCT_OVERLOOK = 1,
+    DETAIL = BCT_DETAIL,
 }
 
 public enum CLIENT_OP {

@@ -6,5 +6,6 @@ enum EUILoginState
     LoginState_Loading,
     LoginState_ShowLoginView,
     LoginState_Finish,
+    LoginState_ShowDisclaimer,
     LoginState_Error
 }

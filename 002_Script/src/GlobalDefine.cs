@@ -1,5 +1,5 @@
 using UnityEngine;
-using vectrosity;
+using Vectrosity;
 using Module.Log;
 using Battle;
 using Games.Item;
@@ -78,6 +78,7 @@ public enum CameraAttenType
     Slow = 0,
     Medium = 1,
     Fast = 2,
+    Normal = Slow,
 }
 
 public enum ChangeNameType

@@ -2,7 +2,9 @@
 public enum QualityLevel
 {
     NotSupport = 0,
+    None       = NotSupport,
     Low        = 1, 
+    Very_Low   = Low,
     Medium     = 2,
     High       = 3,
     Max        = 4
@@ -380,6 +382,7 @@ public enum eWarriorCullState
 {
 	Cull_Out_Frustum = 0,
 	Cull_In_Frustum = 1,
+	Cull_Not_In_View_Field = Cull_Out_Frustum,
 }
 // fief_protect_state
 public enum fief_protect_state
