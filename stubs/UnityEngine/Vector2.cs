@@ -24,6 +24,12 @@ namespace UnityEngine
             return new Vector2(a.x - b.x, a.y - b.y).magnitude;
         }
 
+        public void Set(float newX, float newY)
+        {
+            x = newX;
+            y = newY;
+        }
+
         public static Vector2 operator -(Vector2 a, Vector2 b)
         {
             return new Vector2(a.x - b.x, a.y - b.y);
