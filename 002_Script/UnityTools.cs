@@ -311,4 +311,39 @@ public static class UnityTools
     {
         return GetType(name) ?? GetType("UnityEngine." + name);
     }
+
+    //---------------------------------------------------------------- bounds
+
+    /// <summary>The world box around the meshes of the object and its children (its position alone when
+    /// it has none).</summary>
+    public static Bounds CalcWorldBound(GameObject go)
+    {
+        Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+        Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
+        bool any = false;
+        foreach (MeshFilter filter in go.GetComponentsInChildren<MeshFilter>())
+        {
+            foreach (Vector3 v in filter.mesh.vertices)
+            {
+                Vector3 p = filter.transform.TransformPoint(v);
+                min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), Mathf.Min(min.z, p.z));
+                max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), Mathf.Max(max.z, p.z));
+                any = true;
+            }
+        }
+        if (!any)
+        {
+            return new Bounds(go.transform.position, Vector3.zero);
+        }
+        return new Bounds((min + max) * 0.5f, max - min);
+    }
+
+    /// <summary>Where a world point shows on the UI: its screen point under the main camera, taken
+    /// into the UI camera's world at depth 0.</summary>
+    public static Vector3 GetUIPosition(Vector3 position)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(position);
+        screen.z = 0f;
+        return UICamera.currentCamera.ScreenToWorldPoint(screen);
+    }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GameData;
 using LuaInterface;
 
 public class CP_BtnCtrl : MonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Module.Log;
-using Game.UI.UIComponent;
 
 public enum CARD_ADVANCE_TYPE : int
 {

@@ -8,14 +8,14 @@ class GameSystemInitializer : VALSANEX.Game.SystemInitializer
 {
     public override IEnumerator InitProcess ()
     {
-        VALSANEX.Singleton<VALSANEX.ScriptMgr>.Instance().Init("bootstrap_game");
+        VALSANEX.Singleton<ScriptMgr>.Instance().Init("bootstrap_game");
 
-        while (VALSANEX.Singleton<VALSANEX.ScriptMgr>.Instance().initialized == false)
+        while (VALSANEX.Singleton<ScriptMgr>.Instance().initialized == false)
         {
             yield return 0;
         }
 
-        VALSANEX.QualityManager qm = VALSANEX.Singleton<VALSANEX.QualityManager>.Instance();
+        QualityManager qm = VALSANEX.Singleton<QualityManager>.Instance();
         VALSANEX.DebugOutput debug = VALSANEX.Singleton<VALSANEX.DebugOutput>.Instance();
     }
 }

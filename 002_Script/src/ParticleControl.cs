@@ -83,7 +83,7 @@ public class ParticleControl : MonoBehaviour
 			}
 
 			if (need_destroy) {
-				Destroy(gameObject);
+				Object.Destroy(gameObject);
 			} else {
 				// Only this component goes, so a later Hide or Destroy adds a fresh one.
 				Destroy(this);

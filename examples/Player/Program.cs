@@ -1,12 +1,14 @@
 // The host's part and no more: what the engine does when a player starts the first scene. It registers the
 // prefabs the start path loads, creates the scene's GameEntry object and runs frames; typed lines on standard
 // input are the input device: "click NAME" sends NGUI's click to the object of that name, "key NAME" presses a
-// key, "quit" ends it.
+// key, "quit" ends it. The screen is printed as text: what appears, changes or goes each frame.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Program
 {
@@ -15,13 +17,37 @@ public static class Program
 
     public static int Main()
     {
-        RegisterPrefab("ForceBuildIn/UI_Logo_Prefab", "CP_LogoCtrl");
+        RegisterPrefab("ForceBuildIn/UI_Logo_Prefab", "CP_LogoCtrl", "_logoShowDuration", 2f);
         RegisterPrefab("ForceBuildIn/UI_Login_View", "UILoginViewNew");
+        // What the login view opens on demand.
+        RegisterPrefab("Player/UI_Announcement", "UIAnnouncement");
+        Resources.Register("ForceBuildIn/UI_Announcement", () =>
+        {
+            // Its tab item holds the tab's title label and "new" mark.
+            GameObject announcement = Resources.Load<GameObject>("Player/UI_Announcement");
+            Transform item = announcement.transform.Find("m_kBaseItem");
+            new GameObject("Label_Title").AddComponent<UILabel>().transform.parent = item;
+            new GameObject("Tex_New").transform.parent = item;
+            return announcement;
+        });
+        RegisterPrefab("ForceBuildIn/UI_Upgrade_View", "UIUpgradeView");
+        RegisterPrefab("ForceBuildIn/UI_Neurosism_MessageBox", "NeurosismMessageBox");
+        RegisterPrefab("ForceBuildIn/UI_Command_Prefab", "CommandHelper");
+        RegisterPrefab("UI/Prefab/UI_Select_Server", null);
+        RegisterPrefab("UI/Prefab/UI_UserAgreements", null);
 
         Type entry = s_game.GetType("GameEntry");
         if (entry != null)
         {
+            // The first scene, 00Login, holds the GameEntry object; loading it again brings a new one.
             new GameObject("GameEntry").AddComponent(entry);
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name == "00Login")
+                {
+                    new GameObject("GameEntry").AddComponent(entry);
+                }
+            };
         }
         else
         {
@@ -43,6 +69,7 @@ public static class Program
 
         Engine.Run(() =>
         {
+            Show();
             string line;
             while (lines.TryDequeue(out line))
             {
@@ -57,13 +84,76 @@ public static class Program
         return 0;
     }
 
-    private static void RegisterPrefab(string path, string component)
+    // A blank prefab holding the named component (its object fields filled with blanks), or a blank object;
+    // a serialized value the prefab sets can be given.
+    private static void RegisterPrefab(string path, string component, string field = null, object value = null)
     {
-        Type type = s_game.GetType(component);
-        if (type != null)
+        string name = path.Substring(path.LastIndexOf('/') + 1);
+        Type type = component == null ? null : s_game.GetType(component);
+        if (component == null)
+        {
+            Resources.Register(path, () => new GameObject(name));
+        }
+        else if (field != null && type != null)
+        {
+            Resources.Register(path, () =>
+            {
+                GameObject go = new GameObject(name);
+                type.GetField(field).SetValue(go.AddComponent(type), value);
+                return go;
+            });
+        }
+        else if (type != null)
         {
             Resources.Register(path, type);
         }
+    }
+
+    // The screen, as text: what appears, changes or goes since the last frame: active objects (those
+    // inside an object that appears or goes with them are not listed), labels' texts, objects that take a click.
+    private static Dictionary<UnityEngine.Object, string> s_shown = new Dictionary<UnityEngine.Object, string>();
+
+    private static void Show()
+    {
+        Dictionary<UnityEngine.Object, string> now = new Dictionary<UnityEngine.Object, string>();
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+        {
+            now[t.gameObject] = "[object] " + (t.parent == null ? t.name : t.root.name + "/" + t.name);
+        }
+        foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+        {
+            if (!string.IsNullOrEmpty(label.text))
+            {
+                now[label] = "[label] " + label.name + ": " + label.text.Replace("\n", " / ");
+            }
+        }
+        foreach (UIEventListener listener in UnityEngine.Object.FindObjectsOfType<UIEventListener>())
+        {
+            if (listener.onClick != null)
+            {
+                now[listener] = "[click] " + listener.name;
+            }
+        }
+        foreach (KeyValuePair<UnityEngine.Object, string> shown in now)
+        {
+            string before;
+            GameObject go = shown.Key as GameObject;
+            bool withRoot = go != null && go.transform.parent != null && !s_shown.ContainsKey(go.transform.root.gameObject);
+            if ((!s_shown.TryGetValue(shown.Key, out before) || before != shown.Value) && !withRoot)
+            {
+                Console.WriteLine("+ " + shown.Value);
+            }
+        }
+        foreach (KeyValuePair<UnityEngine.Object, string> shown in s_shown)
+        {
+            GameObject go = shown.Key as GameObject;
+            bool withRoot = go != null && go.transform.parent != null && !now.ContainsKey(go.transform.root.gameObject);
+            if (!now.ContainsKey(shown.Key) && !withRoot && !(shown.Key is Component && !now.ContainsKey(((Component)shown.Key).gameObject)))
+            {
+                Console.WriteLine("- " + shown.Value);
+            }
+        }
+        s_shown = now;
     }
 
     // One typed line; false ends the program.

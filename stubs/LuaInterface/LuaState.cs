@@ -10,11 +10,24 @@ namespace LuaInterface
         readonly KLua lua;
         readonly ObjectTranslator translator;
 
-        // A Lua 5.4 state with the standard libraries; require and dofile read through LuaStatic.LoadFile.
+        // A Lua 5.4 state with the standard libraries; require and dofile read through LuaStatic.LoadFile,
+        // print writes to the engine's log (Debug.Log) as the binding does.
         public LuaState()
         {
             lua = new KLua(true);
             translator = new ObjectTranslator(lua);
+            translator.PushFunction(lua, Print);
+            lua.SetGlobal("print");
+        }
+
+        static int Print(IntPtr L)
+        {
+            KLua l = LuaDLL.S(L);
+            string[] parts = new string[l.GetTop()];
+            for (int i = 0; i < parts.Length; i++)
+                parts[i] = l.Type(i + 1) == LuaType.String ? LuaDLL.ToStr(l, i + 1) : l.ToString(i + 1, true);
+            UnityEngine.Debug.Log(string.Join("\t", parts));
+            return 0;
         }
 
         public IntPtr L
@@ -89,10 +102,10 @@ namespace LuaInterface
     {
         public static Func<string, byte[]> customerfileLoader;
 
-        // The game's handler (kind, message), kind being its own error enum (so any delegate of that
-        // shape is taken). LuaFunction.Call and LuaTable.Get/Set report their Lua errors here with the
-        // member CLIENT_INIT_ERROR_STATE_LUA; DoString throws instead.
-        public static Delegate customerFailAction;
+        // The game's handler (kind, message), typed with the game's own error enum as the game's copy of
+        // the binding has it. LuaFunction.Call and LuaTable.Get/Set report their Lua errors here with
+        // CLIENT_INIT_ERROR_STATE_LUA; DoString throws instead.
+        public static Action<VALSANEX.Game.CLIENT_INIT_ERROR_STATE, string> customerFailAction;
 
         public static byte[] LoadFile(string name)
         {
@@ -102,20 +115,16 @@ namespace LuaInterface
         internal static void Fail(string message)
         {
             UnityEngine.Debug.LogError("Lua error: " + message);
-            Delegate handler = customerFailAction;
+            Action<VALSANEX.Game.CLIENT_INIT_ERROR_STATE, string> handler = customerFailAction;
             if (handler == null)
                 return;
             try
             {
-                Type kindType = handler.Method.GetParameters()[0].ParameterType;
-                object kind;
-                if (!kindType.IsEnum || !Enum.TryParse(kindType, "CLIENT_INIT_ERROR_STATE_LUA", out kind))
-                    kind = kindType.IsValueType ? Activator.CreateInstance(kindType) : null;
-                handler.DynamicInvoke(kind, message);
+                handler(VALSANEX.Game.CLIENT_INIT_ERROR_STATE.CLIENT_INIT_ERROR_STATE_LUA, message);
             }
             catch (Exception e)
             {
-                UnityEngine.Debug.LogError(e.InnerException ?? e);
+                UnityEngine.Debug.LogError(e);
             }
         }
 

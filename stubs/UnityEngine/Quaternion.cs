@@ -102,6 +102,11 @@ namespace UnityEngine
             return FromBasis(r, u, f);
         }
 
+        public void SetLookRotation(Vector3 view)
+        {
+            this = LookRotation(view);
+        }
+
         public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
             this = FromToRotation(fromDirection, toDirection);

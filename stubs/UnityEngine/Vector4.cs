@@ -19,6 +19,17 @@ namespace UnityEngine
             this.w = w;
         }
 
+        // A Vector3 becomes (x, y, z, 0) and back drops w, as in the engine (ComponentExport2Lua's matrix * Vector3).
+        public static implicit operator Vector4(Vector3 v)
+        {
+            return new Vector4(v.x, v.y, v.z, 0f);
+        }
+
+        public static implicit operator Vector3(Vector4 v)
+        {
+            return new Vector3(v.x, v.y, v.z);
+        }
+
         public bool Equals(Vector4 other)
         {
             return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);

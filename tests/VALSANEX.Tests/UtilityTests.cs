@@ -1,6 +1,9 @@
 using System.IO;
 using Xunit;
 
+// The engine stand-in is one static world: test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VALSANEX.Tests
 {
     // J28: public utilities of the first commit.

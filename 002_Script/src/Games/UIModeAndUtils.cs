@@ -1,7 +1,6 @@
 using UnityEngine;
 using Module.EventSys;
 using Games.GlobalDefine;
-using Game.UI;
 using Games.FinancingManificate;
 
 public enum EDamageType

@@ -1266,7 +1266,7 @@ namespace Script
             // processorCount, supportedRenderTargetCount and systemMemorySize as numbers but
             // QualityLevel as a string such as "2".
             LuaDLL.lua_pushstring(L, "iChannelType");
-            LuaDLL.lua_pushnumber(L, (int)VALSANEX.Game.Instance().GetSdk().Data.ChannelType);
+            LuaDLL.lua_pushnumber(L, (int)Game.Instance().GetSdk().Data.ChannelType);
             LuaDLL.lua_rawset(L, -3);
 
             LuaDLL.lua_pushstring(L, "deviceModel");
@@ -1309,18 +1309,18 @@ namespace Script
             LuaDLL.lua_rawset(L, -3);
 
             LuaDLL.lua_pushstring(L, "sdkuid");
-            LuaDLL.lua_pushstring(L, string.IsNullOrEmpty(VALSANEX.Game.Instance().GetSdk().Data.SdkUId) ? "unknown" : VALSANEX.Game.Instance().GetSdk().Data.SdkUId);
+            LuaDLL.lua_pushstring(L, string.IsNullOrEmpty(Game.Instance().GetSdk().Data.SdkUId) ? "unknown" : Game.Instance().GetSdk().Data.SdkUId);
             LuaDLL.lua_rawset(L, -3);
 
             LuaDLL.lua_pushstring(L, "sdkuname");
-            LuaDLL.lua_pushstring(L, string.IsNullOrEmpty(VALSANEX.Game.Instance().GetSdk().Data.SdkUname) ? "unknown" : VALSANEX.Game.Instance().GetSdk().Data.SdkUname);
+            LuaDLL.lua_pushstring(L, string.IsNullOrEmpty(Game.Instance().GetSdk().Data.SdkUname) ? "unknown" : Game.Instance().GetSdk().Data.SdkUname);
             LuaDLL.lua_rawset(L, -3);
 
             LuaDLL.lua_pushstring(L, "sdkipv4");
-            LuaDLL.lua_pushstring(L, string.IsNullOrEmpty(VALSANEX.Game.Instance().GetSdk().Data.SdkIpv4) ? "127.0.0.1" : VALSANEX.Game.Instance().GetSdk().Data.SdkIpv4);
+            LuaDLL.lua_pushstring(L, string.IsNullOrEmpty(Game.Instance().GetSdk().Data.SdkIpv4) ? "127.0.0.1" : Game.Instance().GetSdk().Data.SdkIpv4);
             LuaDLL.lua_rawset(L, -3);
 
-            string tmpTex = VALSANEX.Game.Instance().GetSdk().CallSdkMethodReturnString(SdkExtensionMethod.GetDeviceInfo.ToString());
+            string tmpTex = Game.Instance().GetSdk().CallSdkMethodReturnString(SdkExtensionMethod.GetDeviceInfo.ToString());
             // A reply that does not decode to a Hashtable, such as null or a JSON array, leaves
             // only the fixed fields and logs the raw reply.
             Hashtable sdkhs = VALSANEX.MiniJSON.jsonDecode(tmpTex) as Hashtable;
@@ -1445,7 +1445,7 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState(L);
             try
             {
-                LuaDLL.lua_pushnumber(L, VALSANEX.SYSLogin.Instance().m_nLoginType);
+                LuaDLL.lua_pushnumber(L, SYSLogin.Instance().m_nLoginType);
                 return 1;
             }
             catch (Exception e)
@@ -1842,7 +1842,7 @@ namespace Script
                 // fetch the server info again.
                 MessageHelper.Broadcast(MessageName.MN_RELOAD_LOGIN_VIEW);
                 //关闭lua的所有ui
-                VALSANEX.ScriptMgr.Instance().CallLua("clear_ui");
+                ScriptMgr.Instance().CallLua("clear_ui");
                 SYSServerSystem.Instance().Logout();
                 Game.Instance().UpdateServerInfoAgain();
             }
@@ -1923,7 +1923,7 @@ namespace Script
         static public int SetLuaInitOver(IntPtr L)
         {
             ScriptMgr.Instance().initialized = true;
-            VALSANEX.ScriptMgr.Instance().ClearErrorHandler();
+            ScriptMgr.Instance().ClearErrorHandler();
             return 0;
         }
 
@@ -2127,7 +2127,7 @@ namespace Script
         [MonoPInvokeCallback(typeof(LuaCSFunction))]
 		static public int GetAllLocale(IntPtr L)
 		{
-			List<ELanguage> LanguageList = VALSANEX.Game.Instance().Data.SupportedLanguages;
+			List<ELanguage> LanguageList = Game.Instance().Data.SupportedLanguages;
 			for (int i = 0; i < LanguageList.Count; i++)
 			{
 				LuaDLL.lua_pushinteger(L, (int)LanguageList[i]);
@@ -2143,7 +2143,7 @@ namespace Script
 		
 		static public int GetLocale(IntPtr L)
 		{
-            int language = (int)VALSANEX.Game.Instance().Data.GetCurrentLanguage(true);
+            int language = (int)Game.Instance().Data.GetCurrentLanguage(true);
 			LuaDLL.lua_pushinteger(L, language);
 			return 1;
 		}
@@ -2158,7 +2158,7 @@ namespace Script
 			ObjectTranslator translator = ObjectTranslator.FromState(L);
 			int language = 0;
 			translator.GetByType(L , 1 , out language);
-			bool ret = VALSANEX.Game.Instance().Data.SetCurrentLanguage((ELanguage)language);
+			bool ret = Game.Instance().Data.SetCurrentLanguage((ELanguage)language);
 			LuaDLL.lua_pushboolean(L , ret);
 			return 1;
 		}

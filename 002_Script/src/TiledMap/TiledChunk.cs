@@ -53,7 +53,7 @@ namespace TiledMap
         {
             m_kRunTimeNodes = null;
             m_kTiledData = null;
-            m_kTiledStaticProp.Clear();
+            if (m_kTiledStaticProp != null) m_kTiledStaticProp.Clear();
         }
 
         public TiledData GetTiledData()
