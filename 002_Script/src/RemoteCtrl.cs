@@ -215,7 +215,7 @@ public class RemoteCtrl : MonoBehaviour {
             return;
         }
 
-        string url = "http://" + Game.Instance().Data.RemoteDebugIp + ":8080/downloads/" + file;
+        string url = "http://" + Game.Instance().Data.RemoteDebugIp + ":" + Game.Instance().Data.RemoteDebugHttpPort + "/downloads/" + file;
 
         HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
         HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
@@ -270,7 +270,7 @@ public class RemoteCtrl : MonoBehaviour {
 
     void uploadOne(string filepath)
     {
-        string url = "http://" + Game.Instance().Data.RemoteDebugIp + ":8080/upload";
+        string url = "http://" + Game.Instance().Data.RemoteDebugIp + ":" + Game.Instance().Data.RemoteDebugHttpPort + "/upload";
 
         string boundary = DateTime.Now.Ticks.ToString("x");
         HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
@@ -498,7 +498,7 @@ public class RemoteCtrl : MonoBehaviour {
 
     void connect()
     {
-        IPEndPoint remote = new IPEndPoint(IPAddress.Parse(Game.Instance().Data.RemoteDebugIp), 5432);
+        IPEndPoint remote = new IPEndPoint(IPAddress.Parse(Game.Instance().Data.RemoteDebugIp), Game.Instance().Data.RemoteDebugPort);
         waitconn = true;
         recvconn = false;
         trans.Connect(remote, () => {

@@ -21,6 +21,9 @@ function new_entry(name)
     function entry.processMsg_BattleServer(msgType, msgData)
         log(name, "processMsg_BattleServer", msgType, msgData and #msgData or 0)
     end
+    function entry.show_banned_messagebox(endTime)
+        log(name, "show_banned_messagebox", endTime)
+    end
     function entry.stackTrace()
         return debug.traceback()
     end

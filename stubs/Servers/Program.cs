@@ -68,6 +68,7 @@ public static class Program
         Run(servers, new LoginServer(settings.Port("login-port", LoginServer.DefaultPort), settings.Folder("login-dir", "login"), int.Parse(settings.Get("accounts-per-device", LoginServer.DefaultAccountsPerDevice.ToString()))), s => s.Start());
         Run(servers, new GameServer(settings.Port("game-port", GameServer.DefaultPort)), s => { s.Start(); typed.Add(s.Typed); });
         Run(servers, new BattleServer(settings.Port("battle-port", BattleServer.DefaultPort)), s => s.Start());
+        Run(servers, new DebugServer(settings.Port("debug-port", DebugServer.DefaultPort), settings.Port("debug-http-port", DebugServer.DefaultHttpPort), settings.Folder("debug-dir", "debug"), Console.Out), s => { s.Start(); typed.Add(s.Typed); });
 
         ManualResetEventSlim quit = new ManualResetEventSlim();
         Console.CancelKeyPress += (sender, e) =>

@@ -81,8 +81,13 @@ namespace VALSANEX.Tests
             string logged = null;
             Application.LogCallback onLog = (text, stack, type) => logged = text;
             Application.logMessageReceived += onLog;
+            new GameObject("Game").AddComponent<global::Game>();
             Assert.True(ScriptMgr.Instance().Init("bootstrap_game"));
+            // Its start ends on the next frame (the login view's init-system step shows on every start).
+            Assert.False(ScriptMgr.Instance().initialized);
+            ScriptMgr.Instance().Update(1, 0f, 0f, 0.02f);
             Assert.True(ScriptMgr.Instance().initialized);
+            Assert.Equal(100, global::Game.Instance().InitLuaProcess);
             ScriptMgr.Instance().PollSCMessage(7, Encoding.UTF8.GetBytes("hello"));
             Application.logMessageReceived -= onLog;
             Assert.Equal("[lua:game]\tpollMessage\t7\t5", logged);

@@ -27,9 +27,11 @@ namespace VALSANEX.Game
                     SupportedLanguages.Add(lang);
                 }
             }
-            // The remote-debug server's address (RemoteCtrl), a LocalData setting; only this machine unless set.
+            // The remote-debug server's address and ports (RemoteCtrl; TCP, HTTP), LocalData settings; only this machine unless set.
             Hashtable local = MiniJSON.jsonDecode(ResourceMgr.SyncLoadTextFromResourcesFolder("LocalData")) as Hashtable;
             RemoteDebugIp = local != null && local["RemoteDebugIp"] is string ? (string)local["RemoteDebugIp"] : "127.0.0.1";
+            RemoteDebugPort = local != null && local["RemoteDebugPort"] is double ? (int)(double)local["RemoteDebugPort"] : 5432;
+            RemoteDebugHttpPort = local != null && local["RemoteDebugHttpPort"] is double ? (int)(double)local["RemoteDebugHttpPort"] : 8080;
         }
 
         public string EntranceUrl { get; set; }
@@ -48,6 +50,8 @@ namespace VALSANEX.Game
         public string UpgradeViewUrl { get; set; }
         public string RuntimeEnvironment { get; set; }
         public string RemoteDebugIp { get; set; }
+        public int RemoteDebugPort { get; set; }
+        public int RemoteDebugHttpPort { get; set; }
 
         public int BuildInVersion { get; set; }
         public bool ShowDownloadConfirmDialog { get; set; }
