@@ -1,7 +1,8 @@
 /*
  * One HTTP exchange for Lua (FriendCircleExport2Lua): Transfer runs as a coroutine, GETs the url (or
  * POSTs the form) and hands the Lua callback what came back, read as the asked kind: the texture, the
- * text or the bytes, with the error text as the second value (nil when it worked).
+ * text (also for NONE, a plain GET) or the bytes, with the error text as the second value (nil when
+ * it worked).
  */
 using System.Collections;
 using LuaInterface;
@@ -31,6 +32,7 @@ public class WWWTransfer
                     result = www.texture;
                     break;
                 case EAssetType.TEXT:
+                case EAssetType.NONE:
                     result = www.text;
                     break;
                 case EAssetType.Binary:
