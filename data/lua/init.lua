@@ -24,6 +24,9 @@ function new_entry(name)
     function entry.show_banned_messagebox(endTime)
         log(name, "show_banned_messagebox", endTime)
     end
+    function entry.confirm_quit()
+        log(name, "confirm_quit")
+    end
     function entry.stackTrace()
         return debug.traceback()
     end
