@@ -32,14 +32,14 @@ public class CustomPrefs
 	public static bool GetBool(string name, bool defaultValue)
 	{
 		object val = Get(name);
-		bool ret =  val == null ? defaultValue : (bool)val;
+		bool ret =  val == null ? defaultValue : Convert.ToBoolean(val);
 		return ret;
 	}
 	
 	public static int GetInt(string name, int defaultValue)
 	{
 		object val = Get(name);
-		int ret = val == null ? defaultValue : (int)val;
+		int ret = val == null ? defaultValue : Convert.ToInt32(val);
 		return ret;
 	}
 	

@@ -5,7 +5,7 @@ internal class SystemInfoPrinter
 {
     static public string PrintSystemInfo()
     {
-        var cache = new StringBuilder("SystemInfo: ------------------------------------------------------");
+        var cache = new StringBuilder().AppendLine("SystemInfo: ------------------------------------------------------");
 
         cache.AppendLine("Screen Width: " + Screen.width);
         cache.AppendLine("Screen Height: " + Screen.height);

@@ -26,7 +26,7 @@ namespace XEngine
             bool bIgnoreTimeScale = false)
         {
             // The start time is read here, so the first callback comes one delay after this call.
-            pData.Initialize(iIndex, pManager, _GetCurTime(bIgnoreTimeScale), fDelayTime, pCallback, pParam, bIgnoreTimeScale);
+            pData.Initialize(iIndex, pManager, pManager.GetClientLogicTime(bIgnoreTimeScale), fDelayTime, pCallback, pParam, bIgnoreTimeScale);
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace XEngine
         /// </summary>
         public void Initialize(int iIndex, TimeManager pManager, float fDelayTime, System.Action pCallback, bool bIgnoreTimeScale = false)
         {
-            pData.Initialize(iIndex, pManager, _GetCurTime(bIgnoreTimeScale), fDelayTime, pCallback, bIgnoreTimeScale);
+            pData.Initialize(iIndex, pManager, pManager.GetClientLogicTime(bIgnoreTimeScale), fDelayTime, pCallback, bIgnoreTimeScale);
         }
 
         /// <summary>

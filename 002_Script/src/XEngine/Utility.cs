@@ -1,6 +1,6 @@
 /*
  * Swap helpers: a generic one that exchanges two of the caller's variables through ref parameters,
- * and Int32 and Int64 overloads that run three XOR steps on their parameters.
+ * and Int32 and Int64 overloads that do the same with three XOR steps (not for one variable passed twice).
  */
 using UnityEngine;
 using System;
@@ -32,7 +32,7 @@ namespace XEngine
         /// <summary>
         /// 整型交换函数。
         /// </summary>
-        public static void Swap(Int32 iSource, Int32 iTarget)
+        public static void Swap(ref Int32 iSource, ref Int32 iTarget)
         {
             // With 5 and 3, 5^3 gives 6, then 6^3 puts 5 in iTarget, then 6^5 puts 3 in iSource.
             iSource = iSource ^ iTarget;
@@ -43,7 +43,7 @@ namespace XEngine
         /// <summary>
         /// 长整型交换函数。
         /// </summary>
-        public static void Swap(Int64 iSource, Int64 iTarget)
+        public static void Swap(ref Int64 iSource, ref Int64 iTarget)
         {
             iSource = iSource ^ iTarget;
             iTarget = iSource ^ iTarget;
