@@ -44,9 +44,9 @@ public sealed class BattleServer : IDisposable
     {
         running = true;
         listener.Start();
-        startThread(acceptTcp);
-        startThread(readUdp);
-        startThread(tickUdp);
+        Wire.StartThread(acceptTcp);
+        Wire.StartThread(readUdp);
+        Wire.StartThread(tickUdp);
         Console.WriteLine("[battle] listening on tcp and udp " + listener.LocalEndpoint);
     }
 
@@ -62,13 +62,6 @@ public sealed class BattleServer : IDisposable
                 client.Close();
             }
         }
-    }
-
-    private static void startThread(ThreadStart work)
-    {
-        Thread thread = new Thread(work);
-        thread.IsBackground = true;
-        thread.Start();
     }
 
     private void relay(string from, int msgType, byte[] body)
@@ -122,7 +115,7 @@ public sealed class BattleServer : IDisposable
             {
                 tcpClients.Add(client);
             }
-            startThread(() => serveTcp(client));
+            Wire.StartThread(() => serveTcp(client));
         }
     }
 
@@ -134,10 +127,10 @@ public sealed class BattleServer : IDisposable
         byte[] size = new byte[2];
         try
         {
-            while (readFully(stream, size, 2))
+            while (Wire.ReadFully(stream, size, 2))
             {
                 byte[] message = new byte[(size[0] << 8) | size[1]];
-                if (message.Length < 2 || !readFully(stream, message, message.Length))
+                if (message.Length < 2 || !Wire.ReadFully(stream, message, message.Length))
                 {
                     break;
                 }
@@ -271,21 +264,6 @@ public sealed class BattleServer : IDisposable
         {
             Console.WriteLine("[battle] udp send failed: " + e.Message);
         }
-    }
-
-    private static bool readFully(Stream stream, byte[] buffer, int count)
-    {
-        int done = 0;
-        while (done < count)
-        {
-            int n = stream.Read(buffer, done, count - done);
-            if (n < 1)
-            {
-                return false;
-            }
-            done += n;
-        }
-        return true;
     }
 
     // The server's copy of the client's reliable layer (Net.Rudp): records, big-endian,

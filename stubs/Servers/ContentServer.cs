@@ -45,9 +45,7 @@ public sealed class ContentServer : IDisposable
     public void Start()
     {
         listener.Start();
-        Thread thread = new Thread(serve);
-        thread.IsBackground = true;
-        thread.Start();
+        Wire.StartThread(serve);
         Console.WriteLine("[content] listening on " + Url + ", serving " + folder);
     }
 

@@ -60,8 +60,8 @@ public sealed class DebugServer : IDisposable
         Directory.CreateDirectory(downloads);
         listener.Start();
         http.Start();
-        startThread(accept);
-        startThread(serveHttp);
+        Wire.StartThread(accept);
+        Wire.StartThread(serveHttp);
         output.WriteLine(string.Format("[debug] listening on {0} and {1}, serving {2}", listener.LocalEndpoint, string.Join(" ", http.Prefixes), downloads));
     }
 
@@ -129,7 +129,7 @@ public sealed class DebugServer : IDisposable
             {
                 if (client.Value != null)
                 {
-                    send(client.Key, frame);
+                    Wire.Send(client.Key, frame, output, "debug");
                     count++;
                 }
             }
@@ -179,7 +179,7 @@ public sealed class DebugServer : IDisposable
             {
                 clients[client] = null;
             }
-            startThread(() => serve(client));
+            Wire.StartThread(() => serve(client));
         }
     }
 
@@ -191,7 +191,7 @@ public sealed class DebugServer : IDisposable
         byte[] header = new byte[4];
         try
         {
-            while (readFully(stream, header, 4))
+            while (Wire.ReadFully(stream, header, 4))
             {
                 int length = (header[0] << 8) | header[1];
                 int msgType = (header[2] << 8) | header[3];
@@ -201,7 +201,7 @@ public sealed class DebugServer : IDisposable
                     break;
                 }
                 byte[] body = new byte[length - 2];
-                if (!readFully(stream, body, body.Length))
+                if (!Wire.ReadFully(stream, body, body.Length))
                 {
                     break;
                 }
@@ -244,7 +244,7 @@ public sealed class DebugServer : IDisposable
                 reply[s.Key] = s.Value;
             }
             clients[client] = (string)reply["logid"];
-            send(client, pack(Regist, JsonSerializer.Serialize(reply)));
+            Wire.Send(client, pack(Regist, JsonSerializer.Serialize(reply)), output, "debug");
         }
         output.WriteLine(string.Format("[debug] {0} registered: device {1}", reply["logid"], device));
         return (string)reply["logid"];
@@ -423,42 +423,5 @@ public sealed class DebugServer : IDisposable
         frame[3] = (byte)msgType;
         body.CopyTo(frame, 4);
         return frame;
-    }
-
-    private void send(TcpClient client, byte[] frame)
-    {
-        try
-        {
-            lock (client)
-            {
-                client.GetStream().Write(frame, 0, frame.Length);
-            }
-        }
-        catch (Exception e)
-        {
-            output.WriteLine("[debug] send failed: " + e.Message);
-        }
-    }
-
-    private static bool readFully(Stream stream, byte[] buffer, int count)
-    {
-        int done = 0;
-        while (done < count)
-        {
-            int n = stream.Read(buffer, done, count - done);
-            if (n < 1)
-            {
-                return false;
-            }
-            done += n;
-        }
-        return true;
-    }
-
-    private static void startThread(ThreadStart run)
-    {
-        Thread thread = new Thread(run);
-        thread.IsBackground = true;
-        thread.Start();
     }
 }

@@ -35,9 +35,7 @@ public sealed class GameServer : IDisposable
     public void Start()
     {
         listener.Start();
-        Thread thread = new Thread(accept);
-        thread.IsBackground = true;
-        thread.Start();
+        Wire.StartThread(accept);
         Console.WriteLine("[game] listening on " + listener.LocalEndpoint);
     }
 
@@ -68,7 +66,7 @@ public sealed class GameServer : IDisposable
         {
             foreach (TcpClient client in clients)
             {
-                send(client, frame);
+                Wire.Send(client, frame, Console.Out, "game");
             }
             Console.WriteLine(string.Format("[game] pushed {0} to {1} client(s)", msgType, clients.Count));
         }
@@ -91,9 +89,7 @@ public sealed class GameServer : IDisposable
             {
                 clients.Add(client);
             }
-            Thread thread = new Thread(() => serve(client));
-            thread.IsBackground = true;
-            thread.Start();
+            Wire.StartThread(() => serve(client));
         }
     }
 
@@ -104,7 +100,7 @@ public sealed class GameServer : IDisposable
         byte[] header = new byte[HEADER];
         try
         {
-            while (readFully(stream, header, HEADER))
+            while (Wire.ReadFully(stream, header, HEADER))
             {
                 int length = (header[0] << 8) | header[1];
                 int msgType = (header[4] << 8) | header[5];
@@ -115,7 +111,7 @@ public sealed class GameServer : IDisposable
                     break;
                 }
                 byte[] body = new byte[length - HEADER];
-                if (!readFully(stream, body, body.Length))
+                if (!Wire.ReadFully(stream, body, body.Length))
                 {
                     break;
                 }
@@ -142,7 +138,7 @@ public sealed class GameServer : IDisposable
     {
         if (msgType == CS_HEART_BEAT)
         {
-            send(client, pack(SC_HEART_BEAT, uid, null));
+            Wire.Send(client, pack(SC_HEART_BEAT, uid, null), Console.Out, "game");
             return true;
         }
         if (msgType != N_ENTER_GAME)
@@ -159,11 +155,11 @@ public sealed class GameServer : IDisposable
         if (key == null || !md5.Equals(Proto.Text(fields, 7), StringComparison.OrdinalIgnoreCase))
         {
             Console.WriteLine(string.Format("[game] uid {0} not signed in: kicked", enterUid));
-            send(client, pack(N_KICK_PLAYER, enterUid, null));
+            Wire.Send(client, pack(N_KICK_PLAYER, enterUid, null), Console.Out, "game");
             return false;
         }
         Console.WriteLine(string.Format("[game] uid {0} player {1} entered server {2} ({3})", enterUid, playerId, serverId, Proto.Text(fields, 6)));
-        send(client, pack(SC_LOGIN, enterUid, Proto.Write(enterUid, playerId, serverId)));
+        Wire.Send(client, pack(SC_LOGIN, enterUid, Proto.Write(enterUid, playerId, serverId)), Console.Out, "game");
         return true;
     }
 
@@ -184,36 +180,6 @@ public sealed class GameServer : IDisposable
             Array.Copy(body, 0, frame, HEADER, bodyLength);
         }
         return frame;
-    }
-
-    private static void send(TcpClient client, byte[] frame)
-    {
-        try
-        {
-            lock (client)
-            {
-                client.GetStream().Write(frame, 0, frame.Length);
-            }
-        }
-        catch (Exception e)
-        {
-            Console.WriteLine("[game] send failed: " + e.Message);
-        }
-    }
-
-    private static bool readFully(Stream stream, byte[] buffer, int count)
-    {
-        int done = 0;
-        while (done < count)
-        {
-            int n = stream.Read(buffer, done, count - done);
-            if (n < 1)
-            {
-                return false;
-            }
-            done += n;
-        }
-        return true;
     }
 
     // The protocol-buffers wire format, as far as the messages above need it: varints and

@@ -55,9 +55,7 @@ public sealed class LoginServer : IDisposable
     public void Start()
     {
         listener.Start();
-        Thread thread = new Thread(serve);
-        thread.IsBackground = true;
-        thread.Start();
+        Wire.StartThread(serve);
         Console.WriteLine("[login] listening on " + Url);
     }
 
