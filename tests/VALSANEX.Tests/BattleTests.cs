@@ -107,32 +107,6 @@ namespace VALSANEX.Tests
             }
         }
 
-        // The scripts ScriptMgr reads: lua.uab under the persistent uab folder, the built-in one's
-        // entries (init.lua) and the given scripts.
-        private static void WriteLuaUab(string name, string text)
-        {
-            string dir = new PathProvider().UabRootPath;
-            Directory.CreateDirectory(dir);
-            using (ZipArchive zip = ZipFile.Open(Path.Combine(dir, "lua.uab"), ZipArchiveMode.Create))
-            {
-                using (ZipArchive source = ZipFile.OpenRead(Path.Combine(Application.streamingAssetsPath, "uab", "lua.uab")))
-                {
-                    foreach (ZipArchiveEntry e in source.Entries)
-                    {
-                        using (Stream from = e.Open())
-                        using (Stream to = zip.CreateEntry(e.FullName).Open())
-                        {
-                            from.CopyTo(to);
-                        }
-                    }
-                }
-                using (StreamWriter to = new StreamWriter(zip.CreateEntry(name + ".lua").Open()))
-                {
-                    to.Write(text);
-                }
-            }
-        }
-
         private Warrior W(int gid)
         {
             return m_bf.GetWarriors().GetWarriorByGlobalID(gid);
@@ -166,7 +140,7 @@ return entry";
         [Fact]
         public void LuaMarchesAWarriorWithItsSoldiersTakesMenWithHPAndItLeavesAfterDeath()
         {
-            WriteLuaUab("bootstrap_battle", BattleLua);
+            LuaUab.Write("bootstrap_battle", BattleLua);
             Assert.True(ScriptMgr.Instance().Init("bootstrap_battle"));
             string commander = "Soldier/Commander" + Guid.NewGuid().ToString("N");
             Lua("militype", commander);

@@ -186,19 +186,11 @@ namespace VALSANEX.Tests
             Environment.SetEnvironmentVariable("VALSANEX_PERSISTENT", Path.Combine(Path.GetTempPath(), "valsanex-fx-" + Guid.NewGuid().ToString("N")));
             ResourceMgr.UnloadTextBundle("lua.uab");
             ResourceMgr.Init(new PathProvider());
-            string uab = Path.Combine(new PathProvider().UabRootPath, "lua.uab");
-            Directory.CreateDirectory(Path.GetDirectoryName(uab));
-            File.Copy(Path.Combine(Application.streamingAssetsPath, "uab", "lua.uab"), uab);
-            using (ZipArchive zip = ZipFile.Open(uab, ZipArchiveMode.Update))
-            using (Stream to = zip.CreateEntry("bootstrap_fx.lua").Open())
-            {
-                byte[] text = Encoding.UTF8.GetBytes(@"
+            LuaUab.Write("bootstrap_fx", @"
 local entry = new_entry('fx')
 function entry.light() cs.SetAmbientLight(255, 51, 0); cs.SetFog(true); cs.SetFogDistance(5, 50) end
 function entry.shoot() return cs.AddBullet('bolt', 0, 0, 0, 10, 0, 0, 20, 1, '', 'Fx/arrow', 'Fx/hit', true, 0) end
 return entry");
-                to.Write(text, 0, text.Length);
-            }
             Resources.Register("Fx/arrow", () => new GameObject("arrow"));
             Resources.Register("Fx/hit", () => new GameObject("hit"));
             Color ambient = RenderSettings.ambientLight;

@@ -42,16 +42,7 @@ namespace VALSANEX.Tests
         // Boots "bootstrap_exports": the built-in scripts plus an entry whose cs(name, ...) calls cs[name](...).
         private static ScriptMgr Boot(string body = "")
         {
-            string dir = new PathProvider().UabRootPath;
-            Directory.CreateDirectory(dir);
-            string uab = Path.Combine(dir, "lua.uab");
-            File.Copy(Path.Combine(Application.streamingAssetsPath, "uab", "lua.uab"), uab, true);
-            using (ZipArchive zip = ZipFile.Open(uab, ZipArchiveMode.Update))
-            using (Stream to = zip.CreateEntry("bootstrap_exports.lua").Open())
-            {
-                byte[] b = Encoding.UTF8.GetBytes("local entry = new_entry('exports')\nfunction entry.cs(name, ...) return cs[name](...) end\n" + body + "\nreturn entry");
-                to.Write(b, 0, b.Length);
-            }
+            LuaUab.Write("bootstrap_exports", "local entry = new_entry('exports')\nfunction entry.cs(name, ...) return cs[name](...) end\n" + body + "\nreturn entry");
             ScriptMgr mgr = ScriptMgr.Instance();
             Assert.True(mgr.Init("bootstrap_exports"));
             return mgr;

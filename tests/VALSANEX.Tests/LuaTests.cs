@@ -37,40 +37,6 @@ namespace VALSANEX.Tests
             }
         }
 
-        // Writes lua.uab: the build's scripts (data/lua), the given ones (name, text, ...) in place of any of the same name.
-        private static void WriteLuaUab(params string[] nameAndText)
-        {
-            string dir = new PathProvider().UabRootPath;
-            Directory.CreateDirectory(dir);
-            string builtIn = Path.Combine(Application.streamingAssetsPath, "uab", "lua.uab");
-            using (ZipArchive zip = ZipFile.Open(Path.Combine(dir, "lua.uab"), ZipArchiveMode.Create))
-            {
-                using (ZipArchive source = ZipFile.OpenRead(builtIn))
-                {
-                    foreach (ZipArchiveEntry e in source.Entries)
-                    {
-                        if (Array.IndexOf(nameAndText, Path.GetFileNameWithoutExtension(e.FullName)) >= 0)
-                        {
-                            continue;
-                        }
-                        using (Stream from = e.Open())
-                        using (Stream to = zip.CreateEntry(e.FullName).Open())
-                        {
-                            from.CopyTo(to);
-                        }
-                    }
-                }
-                for (int i = 0; i < nameAndText.Length; i += 2)
-                {
-                    using (Stream to = zip.CreateEntry(nameAndText[i] + ".lua").Open())
-                    {
-                        byte[] b = Encoding.UTF8.GetBytes(nameAndText[i + 1]);
-                        to.Write(b, 0, b.Length);
-                    }
-                }
-            }
-        }
-
         [Fact]
         public void GameBootstrapFromTheBuiltInLuaUabEndsInitAndTakesMessages()
         {
@@ -98,7 +64,7 @@ namespace VALSANEX.Tests
         [Fact]
         public void CsFunctionsAnswerLuaWithTheGamesResults()
         {
-            WriteLuaUab("bootstrap_test", @"
+            LuaUab.Write("bootstrap_test", @"
 local entry = new_entry('test')
 function entry.md5(s) return cs.CalcMD5(s) end
 function entry.valid(s) return cs.IsNameValid(s) end
@@ -122,7 +88,7 @@ return entry");
         {
             GameObject go = new GameObject("Game");
             go.AddComponent<global::Game>();
-            WriteLuaUab("init", "this is not lua", "bootstrap_bad", @"
+            LuaUab.Write("init", "this is not lua", "bootstrap_bad", @"
 local entry = {}
 function entry.Init() error('boom in Init') end
 return entry");
@@ -142,7 +108,7 @@ return entry");
             // LuaController_UI runs only where there is no Game: a Game that has gone counts as none.
             UnityEngine.Object.Destroy(new GameObject("Game").AddComponent<global::Game>().gameObject);
             Engine.Step(0.02f);
-            WriteLuaUab("bootstrap_ui", @"
+            LuaUab.Write("bootstrap_ui", @"
 local entry = new_entry('ui')
 local frames, events = 0, {}
 function entry.Update(frame) frames = frame end
@@ -167,7 +133,7 @@ return entry");
         [Fact]
         public void UiScriptRunsItsLuaTableThroughTheObjectsLifeCycle()
         {
-            WriteLuaUab("bootstrap_test", @"
+            LuaUab.Write("bootstrap_test", @"
 calls = {}
 local entry = new_entry('test')
 function entry.calls() return table.concat(calls, ' ') end
@@ -199,7 +165,7 @@ return ui");
         [Fact]
         public void LuaSpawnsFromPoolsAndDrawsLines()
         {
-            WriteLuaUab("bootstrap_test", @"
+            LuaUab.Write("bootstrap_test", @"
 local entry = new_entry('test')
 function entry.pool(template, pos, rot)
     cs.CreatePoolByTemplate('arrows', template, 0, 2, false)

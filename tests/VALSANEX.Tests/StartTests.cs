@@ -94,7 +94,9 @@ namespace VALSANEX.Tests
                 server.Start();
                 new GameObject("GameEntry").AddComponent<GameEntry>();
                 global::Game.Instance().Data.EntranceUrl = server.Url + "entrance";
-                StepUntil(() => GameObject.Find("m_kBtnLogin") != null && GameObject.Find("UI_Announcement(Clone)/m_kGridItems") != null);
+                // The announcement builds its tabs when its text has come, checking every half second.
+                StepUntil(() => GameObject.Find("m_kBtnLogin") != null && GameObject.Find("UI_Announcement(Clone)/m_kGridItems") != null
+                    && GameObject.Find("UI_Announcement(Clone)/m_kGridItems").transform.childCount > 0);
             }
             // The announcement's tabs from announcement.txt (the first selected, "(new)" marked), the versions.
             UILoginViewNew view = GameObject.Find("UI_Login_View(Clone)").GetComponent<UILoginViewNew>();

@@ -269,14 +269,7 @@ namespace VALSANEX.Tests
             ResourceMgr.Init(new PathProvider());
             try
             {
-                string uab = Path.Combine(new PathProvider().UabRootPath, "lua.uab");
-                Directory.CreateDirectory(Path.GetDirectoryName(uab));
-                File.Copy(Path.Combine(Application.streamingAssetsPath, "uab", "lua.uab"), uab, true);
-                using (ZipArchive zip = ZipFile.Open(uab, ZipArchiveMode.Update))
-                using (StreamWriter to = new StreamWriter(zip.CreateEntry("bootstrap_lan.lua").Open()))
-                {
-                    to.Write("local entry = new_entry('lan')\nfunction entry.Lan(key) return '<' .. key .. '>' end\nreturn entry");
-                }
+                LuaUab.Write("bootstrap_lan", "local entry = new_entry('lan')\nfunction entry.Lan(key) return '<' .. key .. '>' end\nreturn entry");
                 Assert.True(ScriptMgr.Instance().Init("bootstrap_lan"));
                 Assert.Equal(new[] { "<ChatType1>", "<ChatType2>" }, ChatTypes());
                 Assert.Equal("<CharacterNameError4>", UTF8String.m_kCharacterNameError[3]);

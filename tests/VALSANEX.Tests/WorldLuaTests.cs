@@ -34,17 +34,7 @@ namespace VALSANEX.Tests
         // Boots a bootstrap named "bootstrap_world" with the given body (an entry table "entry").
         private static ScriptMgr Boot(string body)
         {
-            string dir = new PathProvider().UabRootPath;
-            Directory.CreateDirectory(dir);
-            string builtIn = Path.Combine(Application.streamingAssetsPath, "uab", "lua.uab");
-            string uab = Path.Combine(dir, "lua.uab");
-            File.Copy(builtIn, uab, true);
-            using (ZipArchive zip = ZipFile.Open(uab, ZipArchiveMode.Update))
-            using (Stream to = zip.CreateEntry("bootstrap_world.lua").Open())
-            {
-                byte[] b = Encoding.UTF8.GetBytes("local entry = new_entry('world')\n" + body + "\nreturn entry");
-                to.Write(b, 0, b.Length);
-            }
+            LuaUab.Write("bootstrap_world", "local entry = new_entry('world')\n" + body + "\nreturn entry");
             ScriptMgr mgr = ScriptMgr.Instance();
             mgr.Init("bootstrap_world");
             return mgr;
