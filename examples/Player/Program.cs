@@ -71,8 +71,13 @@ public static class Program
     // destroys what cs.DestroyObject hands it when the scene goes.
     public static void SetUpScene()
     {
+        // NGUI's UI camera: orthographic, its view 2 units high (the UIRoot's scale fits it), clip planes around z=0.
         GameObject camera = new GameObject("Camera");
-        camera.AddComponent<Camera>();
+        Camera view = camera.AddComponent<Camera>();
+        view.orthographic = true;
+        view.orthographicSize = 1f;
+        view.nearClipPlane = -10f;
+        view.farClipPlane = 10f;
         camera.AddComponent<UICamera>();
         camera.transform.parent = new GameObject("UI Root").AddComponent<UIRoot>().transform;
         new GameObject("DestroyObjectCollecter").AddComponent<DestroyObjectCollecter>();

@@ -25,7 +25,8 @@ namespace UnityEngine
             try
             {
                 AssetBundle bundle = new AssetBundle();
-                bundle.m_zip = ZipFile.OpenRead(path);
+                // Read whole, so that the file can be replaced while the bundle is loaded, as Unity allows.
+                bundle.m_zip = new ZipArchive(new MemoryStream(File.ReadAllBytes(path)), ZipArchiveMode.Read);
                 bundle.name = Path.GetFileName(path);
                 return bundle;
             }
@@ -77,7 +78,7 @@ namespace UnityEngine
             return LoadAllAssets<Object>();
         }
 
-        // Closes the file; with true the assets loaded from it are destroyed too. The bundle then equals null.
+        // Lets the archive go; with true the assets loaded from it are destroyed too. The bundle then equals null.
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects)

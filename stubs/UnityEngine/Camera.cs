@@ -104,18 +104,25 @@ namespace UnityEngine
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
-            Transform t = transform;
-            Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
-            float hh = HalfHeight;
-            float scale = orthographic ? 1f : local.z;
-            float x = 0.5f + 0.5f * local.x / (scale * hh * aspect);
-            float y = 0.5f + 0.5f * local.y / (scale * hh);
-            return new Vector3(x, y, local.z);
+            return Project(position, 1f, 1f);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
-            return ViewportToScreenPoint(WorldToViewportPoint(position));
+            return Project(position, PixelWidth, PixelHeight);
+        }
+
+        // The viewport point times the given size, worked in double so that a point a whole number of
+        // pixels from the centre lands on that pixel exactly.
+        private Vector3 Project(Vector3 position, float width, float height)
+        {
+            Transform t = transform;
+            Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
+            double hh = HalfHeight;
+            double scale = orthographic ? 1.0 : local.z;
+            double x = 0.5 + 0.5 * local.x / (scale * hh * aspect);
+            double y = 0.5 + 0.5 * local.y / (scale * hh);
+            return new Vector3((float)(x * width), (float)(y * height), local.z);
         }
 
         private Vector3 ViewportToWorldPoint(Vector3 position)
@@ -135,11 +142,6 @@ namespace UnityEngine
         private Vector3 ScreenToViewportPoint(Vector3 position)
         {
             return new Vector3(position.x / PixelWidth, position.y / PixelHeight, position.z);
-        }
-
-        private Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            return new Vector3(position.x * PixelWidth, position.y * PixelHeight, position.z);
         }
 
         // The ray starts on the near plane and runs away from the camera.

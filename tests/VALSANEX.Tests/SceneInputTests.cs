@@ -74,6 +74,48 @@ function entry.path() return entry.captured end");
             Assert.Equal(new[] { Screen.width, Screen.height }, new[] { (png[18] << 8) | png[19], (png[22] << 8) | png[23] });
         }
 
+        // A 200 x 100 texture widget with a collider under the scene's UI root, 200 x 100 pixels at the screen's centre.
+        private const string TextureWidget = @"
+function entry.widget()
+  local go = cs.CreateGameObject('Tex_Hit')
+  cs.SetParent(go, cs.GameObject_Find('UI Root'))
+  local tex = cs.AddComponent(go, 'UITexture')
+  tex.width = 200
+  tex.height = 100
+  tex.mainTexture = cs.LoadTexture('UI/Texture/Tex_Hit')
+  cs.AddBoxCollider(go, 200, 100, 1, 0, 0, 0)
+  return go
+end";
+
+        [Fact]
+        public void MouseOverATextureWidgetUnderTheUiRootHitsIt()
+        {
+            ScriptMgr mgr = Boot(TextureWidget + "\nfunction entry.hit() return cs.GetHitGameObjectByMouse(0) end");
+            GameObject widget = (GameObject)mgr.CallLua("widget");
+            Engine.Step(0.02f);
+            Host.Command("mouse 700 380");
+            Assert.Same(widget, mgr.CallLua("hit"));
+            Host.Command("mouse 760 360");
+            Assert.Null(mgr.CallLua("hit"));
+        }
+
+        [Fact]
+        public void RegionCaptureAroundAWidgetWritesItsSizeOnScreen()
+        {
+            ScriptMgr mgr = Boot(TextureWidget + @"
+function entry.add() return cs.AddComponent(cs.CreateGameObject('capture'), 'UT_CaptureCamera') end
+function entry.CallSystem(system, name, key, path) entry.captured = name .. ' ' .. key end
+function entry.done() return entry.captured end");
+            GameObject widget = (GameObject)mgr.CallLua("widget");
+            UT_CaptureCamera capture = (UT_CaptureCamera)mgr.CallLua("add");
+            Engine.Step(0.02f);
+            capture.CaptureCamera(widget, new Vector2(200, 100), "region.png", -1, "region");
+            Engine.Step(0.02f);
+            Assert.Equal("capture_camera_success region", mgr.CallLua("done"));
+            byte[] png = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "region.png"));
+            Assert.Equal(new[] { 200, 100 }, new[] { (png[18] << 8) | png[19], (png[22] << 8) | png[23] });
+        }
+
         [Fact]
         public void ObjectHandedToDestroyObjectGoesWithTheScene()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -118,6 +119,47 @@ namespace VALSANEX.Tests
             Key(KeyCode.Escape);
             Application.logMessageReceived -= keep;
             Assert.Contains("confirm_quit", logged);
+        }
+
+        // A package update: its built-in list holds a bundle whose older copy the login view has loaded (its logo).
+        [Fact]
+        public void PackageUpdateExtractsABuiltInBundleTheLoginViewHasLoaded()
+        {
+            string data = Environment.GetEnvironmentVariable("VALSANEX_PERSISTENT") + "-data";
+            string shipped = Path.Combine(AppContext.BaseDirectory, "data");
+            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                string to = Path.Combine(data, Path.GetRelativePath(shipped, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+            File.WriteAllText(Path.Combine(data, "StreamingAssets", "uab.list"), "0\nforcebuildin.uab,0,0,none,ForceBuildIn/Logo.png\n");
+            string builtIn = Path.Combine(data, "StreamingAssets", "uab", "forcebuildin.uab");
+            string older = Path.Combine(Application.persistentDataPath, "uab", "forcebuildin.uab");
+            Directory.CreateDirectory(Path.GetDirectoryName(older));
+            foreach (string bundle in new[] { builtIn, older })
+            {
+                using (ZipArchive zip = ZipFile.Open(bundle, ZipArchiveMode.Create))
+                using (StreamWriter logo = new StreamWriter(zip.CreateEntry("ForceBuildIn/Logo.png").Open()))
+                {
+                    logo.Write(bundle == older ? "older" : "new");
+                }
+            }
+            Environment.SetEnvironmentVariable("VALSANEX_DATA", data);
+            try
+            {
+                new GameObject("GameEntry").AddComponent<GameEntry>();
+                global::Game.Instance().Data.EntranceUrl = "http://127.0.0.1:" + FreePort() + "/entrance";
+                Engine.Step(0.1f);
+                Engine.Step(2f);
+                Assert.NotNull(GameObject.Find("UI_Login_View(Clone)"));
+                StepUntil(() => global::Game.Instance().GetInitializer().State != CLIENT_INIT_STATE.ExtractAssets);
+                Assert.Equal(File.ReadAllBytes(builtIn), File.ReadAllBytes(older));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("VALSANEX_DATA", null);
+            }
         }
 
         // The content server's folder as its build lays it out: the test content and the Lua bundle.

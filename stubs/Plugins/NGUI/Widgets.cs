@@ -1,4 +1,4 @@
-// Stand-in for NGUI (plug-in): the widgets UIWidget, UIBasicSprite, UISprite, UITexture, UILabel and UIRoot, keeping their state.
+// Stand-in for NGUI (plug-in): the widgets UIWidget, UIBasicSprite, UISprite, UITexture, UILabel and UIRoot, keeping their state (the root scales itself to its manual height).
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -130,4 +130,13 @@ public class UIRoot : MonoBehaviour
 {
     public int manualWidth = 1280;
     public int manualHeight = 720;
+
+    // manualHeight units fill the UI camera's view, 2 units high, as the root is scaled each frame.
+    private void Update()
+    {
+        if (manualHeight > 0)
+        {
+            transform.localScale = Vector3.one * (2f / manualHeight);
+        }
+    }
 }
