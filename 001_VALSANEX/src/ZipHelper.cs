@@ -185,8 +185,8 @@ namespace VALSANEX
                                 size = zipinputstream.Read(data, 0, data.Length);
                             }
                         }
-                        ++nowSIze;
                     }
+                    ++nowSIze;
                     if (callback != null)
                     {
                         callback(100 * nowSIze / totalSize);
@@ -215,11 +215,16 @@ namespace VALSANEX
                 tarArchive.RootPath = tarArchive.RootPath.Remove(tarArchive.RootPath.Length - 1);
             }
 
-            _AddDirectoryFilesToTar(tarArchive, sourceDir, true);
-
-            tarArchive.Close();
-            outStream.Close();
-            gzoStream.Close();
+            try
+            {
+                _AddDirectoryFilesToTar(tarArchive, sourceDir, true);
+            }
+            finally
+            {
+                tarArchive.Close();
+                outStream.Close();
+                gzoStream.Close();
+            }
         }
 
         /// <summary>
@@ -233,11 +238,17 @@ namespace VALSANEX
             Stream gzipStream = new GZipInputStream(inStream);
 
             TarArchive tarArchive = TarArchive.CreateInputTarArchive(gzipStream);
-            tarArchive.ExtractContents(destFolder);
-            tarArchive.Close();
+            try
+            {
+                tarArchive.ExtractContents(destFolder);
+            }
+            finally
+            {
+                tarArchive.Close();
 
-            gzipStream.Close();
-            inStream.Close();
+                gzipStream.Close();
+                inStream.Close();
+            }
         }
 
         private static void _AddDirectoryFilesToTar(TarArchive tarArchive, string sourceDirectory, bool recurse)
