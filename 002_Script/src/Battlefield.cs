@@ -192,7 +192,8 @@ public class Battlefield : MonoBehaviour
         Destroy(m_kFxManager);
         m_kFxManager = null;
         m_chainManager = null;
-        Destroy(m_kArrowPool);
+        if (m_kArrowPool != null)
+            Destroy(m_kArrowPool.gameObject);
         m_kArrowPool = null;
 
         // 清理无用的Assets
