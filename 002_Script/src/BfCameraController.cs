@@ -206,7 +206,7 @@ public class BfCameraController
         _csv_movingRatioXScreen = _csv_movingXMaxInWorld / Screen.width;
         _csv_movingRatioYScreen = _csv_movingZMaxInWorld / Screen.height;
         _csv_movingRatioXBuzhen = _csv_movingXMaxInWorldBuzhen / Screen.width;
-        _csv_movingRatioYBuzhen = _csv_movingXMaxInWorldBuzhen / Screen.height;
+        _csv_movingRatioYBuzhen = _csv_movingZMaxInWorldBuzhen / Screen.height;
 
         // 这很关键
         m_camera.transform.position = _csv_buzhenCamInitPos1;
@@ -764,8 +764,8 @@ public class BfCameraController
         {
             _lastState = _curState;
             _lastEase = _curEase;
+            _lastCanMove = _canMove;
         }
-        _lastCanMove = _canMove;
         _canMove = false;
 
         _curEase = ease;
@@ -842,7 +842,7 @@ public class BfCameraController
             _lastEase = _curEase;
         }
         _curEase = ease;
-        StartTween(startTime, totalTime, ease, targetLookAtPos, Vector3.zero, Quaternion.identity);
+        StartTween(startTime, totalTime, ease, targetLookAtPos, m_camera.transform.position, m_camera.transform.rotation);
     }
 
     public void SetState(int state, int ease = (int)MathUtils.EaseType.easeInOutQuad, bool new_pos = false, float x = 0, float z = 0)

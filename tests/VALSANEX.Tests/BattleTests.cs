@@ -269,5 +269,30 @@ return entry";
             Assert.Equal(StateID.UNIT_SID_WIN, a.GetCommander().GetCurrentStateID());
             Assert.Equal(StateID.UNIT_SID_WIN, b.GetCommander().GetCurrentStateID());
         }
+
+        [Fact]
+        public void ACameraTweenSetsOffFromWhereTheCameraIsAndOverlappingTweensLeaveItDraggable()
+        {
+            m_bf.InitBattle(false, 1, 1, false, false, 0f, -1f, 0f, ESIDE.SIDE_RED);
+            BfCameraController ctrl = m_bf.GetCameraCtrl();
+            Transform cam = Camera.main.transform;
+            ctrl.ActivateNormal(0f);
+            Step(10);
+            float height = cam.position.y;
+            ctrl.StartTween(5f, 0f, 5f);
+            Step(1);
+            Assert.InRange(cam.position.y, height - 1f, height + 1f);   // not flown down from the origin
+            // A second tween over the first; once it ends, a one-finger drag moves the camera again.
+            ctrl.StartTween(6f, 0f, 6f);
+            Step(12);
+            Vector3 rest = cam.position;
+            Input.HoldTouches(new Vector2(600f, 300f));
+            Step(1);
+            Input.HoldTouches(new Vector2(700f, 300f));
+            Step(1);
+            Input.HoldTouches();
+            Step(5);
+            Assert.True(Vector3.Distance(rest, cam.position) > 1f, "camera stayed at " + rest);
+        }
     }
 }
