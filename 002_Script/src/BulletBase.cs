@@ -129,10 +129,10 @@ class BulletBase
                         _distroySelf._timeToHide = _delay;
                     }
                 }
-                if (m_buff_id != 0)
-                {
-                    VALSANEX.Singleton<ScriptMgr>.Instance().CallLua("event_dispatch", 1, m_buff_id);
-                }
+            }
+            if (m_buff_id != 0)
+            {
+                VALSANEX.Singleton<ScriptMgr>.Instance().CallLua("event_dispatch", 1, m_buff_id);
             }
 
             if (m_bAutoDestroy)
