@@ -17,6 +17,7 @@ public class CP_InputViewAdaptMobileKeyBoard : MonoBehaviour
     {
         UIEventListener.Get(m_kInput.gameObject).onSelect = OnProcessSelectStatus;
         _adaptPanelOriginPos = _adaptPanelRt.localPosition;
+        _adaptPanelOriginZ = _adaptPanelRt.localPosition.z;
     }
 
     void Update()
@@ -26,12 +27,12 @@ public class CP_InputViewAdaptMobileKeyBoard : MonoBehaviour
             if (Application.platform == RuntimePlatform.Android)
             {
                 float height = AndroidGetKeyboardHeight() * RESOULUTION_HEIGHT / Screen.height; // 这样写兼容
-                _adaptPanelRt.localPosition = Vector3.up * height;
+                _adaptPanelRt.localPosition = new Vector3(_adaptPanelOriginPos.x, height, _adaptPanelOriginZ);
             }
             else if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
                 float height = IOSGetKeyboardHeight() * RESOULUTION_HEIGHT / Screen.height;
-                _adaptPanelRt.localPosition = Vector3.up * height;
+                _adaptPanelRt.localPosition = new Vector3(_adaptPanelOriginPos.x, height, _adaptPanelOriginZ);
             }
         }
     }
@@ -43,7 +44,7 @@ public class CP_InputViewAdaptMobileKeyBoard : MonoBehaviour
         }
         else
         {
-            _adaptPanelRt.localPosition = _adaptPanelOriginPos;
+            _adaptPanelRt.localPosition = new Vector3(_adaptPanelOriginPos.x, _adaptPanelOriginPos.y, _adaptPanelOriginZ);
         }
     }
 
@@ -51,7 +52,9 @@ public class CP_InputViewAdaptMobileKeyBoard : MonoBehaviour
     {
         using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
-            AndroidJavaObject View = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity").Get<AndroidJavaObject>("mUnityPlayer").Call<AndroidJavaObject>("getView");
+            using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (AndroidJavaObject player = activity.Get<AndroidJavaObject>("mUnityPlayer"))
+            using (AndroidJavaObject View = player.Call<AndroidJavaObject>("getView"))
             using (AndroidJavaObject Rct = new AndroidJavaObject("android.graphics.Rect"))
             {
                 View.Call("getWindowVisibleDisplayFrame", Rct);
@@ -69,6 +72,7 @@ public class CP_InputViewAdaptMobileKeyBoard : MonoBehaviour
     public UIInput m_kInput;
 
     private Vector2         _adaptPanelOriginPos;
+    private float           _adaptPanelOriginZ;
 
     public Transform        _adaptPanelRt;
 
