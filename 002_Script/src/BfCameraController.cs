@@ -424,7 +424,7 @@ public class BfCameraController
 
     private void OnMultiTouchMove(float zoomDistance)
     {
-        if (_zoomDist > zoomDistance)
+        if (zoomDistance < 0)
         {
             _targetHeightOffset = 0;
             _targetRotOffset = 0;

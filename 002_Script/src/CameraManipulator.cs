@@ -37,7 +37,7 @@ internal class CameraManipulator
 		{
 			if (Input.touchCount == 1)
 			{
-				if (Input.GetTouch(0).phase == TouchPhase.Began)
+				if (Input.GetTouch(0).phase == TouchPhase.Began || !this._startMovingCamera)
 				{
 					this._startMovingCamera = true;
 					this._startPosInScreen = Input.GetTouch(0).position;
@@ -59,6 +59,8 @@ internal class CameraManipulator
 			}
 			else if (Input.touchCount == 2)
 			{
+				this._startMovingCamera = false;
+				
 				if (Input.GetTouch(0).phase == TouchPhase.Moved) 
 				{
 					if (Input.GetTouch(1).phase == TouchPhase.Moved) {
@@ -68,8 +70,11 @@ internal class CameraManipulator
 						
 						if(this._zoomDist<0)
 							this._zoomDist = newDist;
-						else if (this.OnMultiTouchMove != null)
-							this.OnMultiTouchMove(newDist);
+						else {
+							if (this.OnMultiTouchMove != null)
+								this.OnMultiTouchMove(newDist - this._zoomDist);
+							this._zoomDist = newDist;
+						}
 					}
 				}
 			}
