@@ -1,6 +1,7 @@
 using UnityEngine;
 using HRGUI;
 using System;
+using System.Globalization;
 using VALSANEX;
 
 class DynamicNPC : MonoBehaviour
@@ -123,9 +124,9 @@ class DynamicNPC : MonoBehaviour
             string[] sizeStrings = strBoxColliderSize.Split(' ');
             if (sizeStrings != null && sizeStrings.Length >= 3)
             {
-                float sizeX = (float)Convert.ToDouble(sizeStrings[0]);
-                float sizeY = (float)Convert.ToDouble(sizeStrings[1]);
-                float sizeZ = (float)Convert.ToDouble(sizeStrings[2]);
+                float sizeX = (float)Convert.ToDouble(sizeStrings[0], CultureInfo.InvariantCulture);
+                float sizeY = (float)Convert.ToDouble(sizeStrings[1], CultureInfo.InvariantCulture);
+                float sizeZ = (float)Convert.ToDouble(sizeStrings[2], CultureInfo.InvariantCulture);
 
                 BoxCollider boxCollider = npcObject.AddComponent<BoxCollider>();
                 boxCollider.size = new Vector3(sizeX, sizeY, sizeZ);
