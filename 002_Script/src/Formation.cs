@@ -14,7 +14,10 @@ public class Formation
 		m_kCommanderDirG = vDir;
 		m_lsOverridePosL = overridePos;
 		m_lsSoldirePosG = new Vector3[Mathf.Max( nPosInUse, 1 )];
-		UpdateOverrideGlobalData();
+		if( m_lsOverridePosL != null )
+		{
+			UpdateOverrideGlobalData();
+		}
 	}
 	
 	public void SetCammanderPosAndDir( Vector3 kPos, Vector3 kDir )
