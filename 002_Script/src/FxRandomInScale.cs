@@ -24,6 +24,7 @@ public class FxRandomInScale : MonoBehaviour {
 
 	private GameObject[] fxs;
 	private Coroutine co;
+	private GameObject curFx;
 
 	/// <summary>
 	/// Assigning parent keeps the world pose, so the clone's local values are restored afterwards.
@@ -101,6 +102,7 @@ public class FxRandomInScale : MonoBehaviour {
 
 		while (true) {
 			GameObject fx = Instantiate (fxClone);
+			curFx = fx;
 			setParent(fx);
 			randomDisplayFx (fx);
 			yield return new WaitForSeconds (interval);
@@ -121,6 +123,11 @@ public class FxRandomInScale : MonoBehaviour {
 	void OnDisable() {
 		if (co != null) {
 			StopCoroutine (co);
+		}
+
+		if (curFx != null) {
+			Destroy (curFx);
+			curFx = null;
 		}
 
 		if (fxs != null) {
