@@ -302,7 +302,7 @@ internal class Grid
                 uvs[uv++] = new Vector2(1f, 1f);
                 uvs[uv++] = new Vector2(0f, 0f);
                 uvs[uv++] = new Vector2(1f, 1f);
-                uvs[uv++] = new Vector2(1f, 0f);
+                uvs[uv++] = new Vector2(0f, 1f);
 
                 trians[tr] = tr;
                 tr++;
@@ -664,6 +664,8 @@ internal class Grid
         {
             m_kOccupied.Add(id, new OccupiedArea(xpos, zpos, xLength, zLength));
 
+            if (m_kOccupiedMesh != null) UnityEngine.Object.Destroy(m_kOccupiedMesh);
+
             _buildOccupiedMesh(true);
             m_kOccupiedObj.GetComponent<MeshFilter>().mesh = m_kOccupiedMesh;
         }
@@ -687,12 +689,20 @@ internal class Grid
             UnityEngine.Object.Destroy(m_kGridObj);
         }
         m_kGridObj = null;
+        if (m_kGridMesh != null) UnityEngine.Object.Destroy(m_kGridMesh);
         m_kGridMesh = null;
+        if (m_kGridMtl != null) UnityEngine.Object.Destroy(m_kGridMtl);
         m_kGridMtl = null;
 
         UnityEngine.Object.Destroy(m_kOccupiedObj);
+        if (m_kOccupiedMesh != null) UnityEngine.Object.Destroy(m_kOccupiedMesh);
         m_kOccupiedMesh = null;
+        if (m_kOccupiedMtl != null) UnityEngine.Object.Destroy(m_kOccupiedMtl);
         m_kOccupiedMtl = null;
+        if (_buffAreaMesh != null) UnityEngine.Object.Destroy(_buffAreaMesh);
+        _buffAreaMesh = null;
+        if (_buffMtl != null) UnityEngine.Object.Destroy(_buffMtl);
+        _buffMtl = null;
 
         UnityEngine.Object.Destroy(m_kGridRoot);
         m_kGridRoot = null;
