@@ -25,6 +25,7 @@ public class LuaController_UI : MonoBehaviour
         if(Game.Instance() != null)
         {
             Debug.LogError("can not load in Game mode");
+            enabled = false;
             return;
         }
 
@@ -41,6 +42,8 @@ public class LuaController_UI : MonoBehaviour
 
     void OnApplicationQuit()
     {
+        if (Instance != this)
+            return;
         VALSANEX.Singleton<ScriptMgr>.Release();
     }
     #endregion unity functions
