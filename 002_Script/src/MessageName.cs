@@ -85,7 +85,7 @@ public enum MessageName
     MN_NOTIFY_UPDATE_UAB = 172,
     MN_NOTIFY_LOGIN_FAIL = 173,
     MN_PARSE_SERVER_INFO_END = 174,
-    MN_Budui_Refresh = 200,
+    MN_Budui_Refresh = 175,
     MN_Click = 200,
     MN_Pressed = 201,
     MN_LongPress = 202,
