@@ -92,7 +92,7 @@ public class NetConnector
         }
         m_bConnect = true;
         m_bPDisconnect = false;
-        m_kSocket.GetStream().BeginRead(m_kReadBuffer.m_bytes, 0, NetworkDef.ms_nBufferSize, new AsyncCallback(DoRead), null);
+        m_kSocket.GetStream().BeginRead(m_kReadBuffer.m_bytes, 0, NetworkDef.ms_nBufferSize, new AsyncCallback(DoRead), m_kSocket);
         return true;
     }
 
@@ -163,14 +163,23 @@ public class NetConnector
     /// </summary>
     private void DoRead(IAsyncResult ar)
     {
+        // The socket that started this read; a callback left over from an earlier socket is ignored.
+        TcpClient kSocket = ar.AsyncState as TcpClient;
+        if (kSocket != m_kSocket)
+        {
+            return;
+        }
         try
         {
-            int bytesRead = m_kSocket.GetStream().EndRead(ar);
+            int bytesRead = kSocket.GetStream().EndRead(ar);
 
             // A read of 0 bytes means the server closed the stream.
             if (bytesRead < 1)
             {
-                OnDisconncet();
+                if (kSocket == m_kSocket)
+                {
+                    OnDisconncet();
+                }
                 return;
             }
 
@@ -192,11 +201,15 @@ public class NetConnector
 
             // The next read writes into the same array from offset 0, so the receiver must take
             // what it needs during CopyBuffer.
-            m_kSocket.GetStream().BeginRead(m_kReadBuffer.m_bytes, 0, NetworkDef.ms_nBufferSize, new AsyncCallback(DoRead), null);
+            kSocket.GetStream().BeginRead(m_kReadBuffer.m_bytes, 0, NetworkDef.ms_nBufferSize, new AsyncCallback(DoRead), kSocket);
 
         }
         catch
         {
+            if (kSocket != m_kSocket)
+            {
+                return;
+            }
             m_strError = "Disconnected";
             OnDisconncet();
         }
