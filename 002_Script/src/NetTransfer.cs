@@ -90,13 +90,14 @@ public class NetTransfer
             }
             bufferSocket.len += len;
 
-            while (socket.GetStream().DataAvailable)
+            while (bufferSocket.len < NetworkDef.ms_nBufferSize && socket.GetStream().DataAvailable)
             {
                 len = socket.GetStream().Read(bufferSocket.bt, bufferSocket.len, NetworkDef.ms_nBufferSize - bufferSocket.len);
                 bufferSocket.len += len;
             }
 
-            copyBufferFromSocketToData();
+            while (bufferSocket.len > 0)
+                copyBufferFromSocketToData();
 
             socket.GetStream().BeginRead(bufferSocket.bt, bufferSocket.len, bufferSocket.bt.Length - bufferSocket.len, new AsyncCallback(readCallback), null);
         }
@@ -117,6 +118,7 @@ public class NetTransfer
         catch (Exception e)
         {
             log(string.Format("connect fail: {0}", e), ELogType.Err);
+            canSendEnterGame = true;
             return;
         }
         canSendEnterGame = true;
@@ -132,10 +134,13 @@ public class NetTransfer
                 bWait = true;
             }
         }
-        if (bWait)
+        while (bWait)
         {
             autoEvent.WaitOne();
-            return;
+            lock (lockBuffer)
+            {
+                bWait = (bufferData.len == bufferData.bt.Length);
+            }
         }
         lock (lockBuffer)
         {
@@ -196,6 +201,7 @@ public class NetTransfer
         catch (Exception e)
         {
             log(string.Format("Connect fail: {0}", e),ELogType.Err);
+            connectCallback();
         }
     }
 

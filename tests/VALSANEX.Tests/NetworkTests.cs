@@ -137,6 +137,31 @@ return entry";
         }
 
         [Fact]
+        public void FramesBeyondTheReceiveBuffersAllReachLuaAndTheLinkStaysUp()
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            bool connected = false;
+            NetworkSystem.Instance().ConnectServer("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, () => connected = true);
+            using (TcpClient client = server.AcceptTcpClient())
+            {
+                server.Stop();
+                Assert.True(StepUntil(() => connected));
+                // 10 frames of 30000 bytes, more than twice NetworkDef.ms_nBufferSize, before the client steps again.
+                string body = new string('x', 30000 - 10);
+                string expected = "";
+                for (int i = 0; i < 10; i++)
+                {
+                    byte[] frame = Frame(320 + i, body);
+                    client.GetStream().Write(frame, 0, frame.Length);
+                    expected += (i == 0 ? "" : ",") + (320 + i) + ":" + body;
+                }
+                Assert.True(StepUntil(() => Received() == expected));
+                Assert.True(NetworkSystem.Instance().Connected);
+            }
+        }
+
+        [Fact]
         public void TheOlderReceiverKeepsASplitFrameUntilItIsWhole()
         {
             NetReciever reciever = new NetReciever();
