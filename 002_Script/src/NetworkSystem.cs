@@ -22,6 +22,9 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
 
     private float lastSendHeartbeatTime = 0;
 
+    private volatile bool disconnectPending = false;
+    private byte[] lastBytes = null;
+
     public bool Connected
     {
         get
@@ -46,10 +49,25 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
 
     private void onDisconnect()
     {
+        NetTransfer t = transfer;
+        lastBytes = t != null ? t.Receive() : null;
+        disconnectPending = true;
+    }
+
+    private void handleDisconnect()
+    {
         log("socket disconnect!!", ELogType.Err);
         Game.Instance().OnConnectionLost();
 
         getMsg();
+        if (lastBytes != null)
+        {
+            byte[] msg = new byte[dataBuffer.Length + lastBytes.Length];
+            dataBuffer.CopyTo(msg, 0);
+            lastBytes.CopyTo(msg, dataBuffer.Length);
+            dataBuffer = msg;
+            lastBytes = null;
+        }
         transfer = null;
     }
 
@@ -123,7 +141,14 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
         byte[] data = null;
         while (unpack(dataBuffer, ref offset, ref msgType, ref data))
         {
-            MessageDispatcher.Instance().ProcessMsg(msgType, data);
+            try
+            {
+                MessageDispatcher.Instance().ProcessMsg(msgType, data);
+            }
+            catch (Exception e)
+            {
+                log(string.Format("process msg {0} failed: {1}", msgType, e), ELogType.Err);
+            }
         }
 
         if (offset < dataBuffer.Length)
@@ -166,6 +191,12 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
 
     public void Update()
     {
+        if (disconnectPending)
+        {
+            disconnectPending = false;
+            handleDisconnect();
+        }
+
         processMsg();
 
         if (Connected)
@@ -201,6 +232,7 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
 
     public void ConnectServer(IPAddress ip, int port, Action callback)
     {
+        disconnectPending = false;
         dataBuffer = new byte[0];
         lastBufferLen = 0;
 
@@ -217,6 +249,7 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
 
     public void ConnectServer(IPAddress[] ip, int port, Action callback)
     {
+        disconnectPending = false;
         dataBuffer = new byte[0];
         lastBufferLen = 0;
 
@@ -233,6 +266,7 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
 
     public void ConnectServer(string host, int port, Action callback)
     {
+        disconnectPending = false;
         dataBuffer = new byte[0];
         lastBufferLen = 0;
 
@@ -249,7 +283,7 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
 
     public void Disconnect()
     {
-        if (!Connected)
+        if (transfer == null)
         {
             return;
         }

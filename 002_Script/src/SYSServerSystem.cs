@@ -301,7 +301,7 @@ public class SYSServerSystem : Singleton<SYSServerSystem>
         if (Singleton<NetworkSystem>.Instance().Connected)
         {
             sendLogout();
-            Singleton<NetworkSystem>.Instance().Disconnect();
         }
+        Singleton<NetworkSystem>.Instance().Disconnect();
     }
 }
