@@ -115,4 +115,13 @@ public class PlanarShadow : QualitySetterBehavior
 	{
 		DisableShadow();
 	}
+
+	void OnDestroy()
+	{
+		if (_shadowMaterial != null)
+		{
+			Destroy(_shadowMaterial);
+			_shadowMaterial = null;
+		}
+	}
 }
