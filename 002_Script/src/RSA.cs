@@ -11,12 +11,14 @@ public class RSA
 
     public static string RSAEncrypt(string publickey, string content)
     {
-        RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
-        rsa.FromXmlString(publickey);
-        // The false argument selects PKCS#1 v1.5 padding, which RSADecrypt also uses. Input longer
-        // than the key permits makes Encrypt throw.
-        byte[] data = rsa.Encrypt(Encoding.UTF8.GetBytes(content), false);
-        return System.Convert.ToBase64String(data);
+        using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
+        {
+            rsa.FromXmlString(publickey);
+            // The false argument selects PKCS#1 v1.5 padding, which RSADecrypt also uses. Input longer
+            // than the key permits makes Encrypt throw.
+            byte[] data = rsa.Encrypt(Encoding.UTF8.GetBytes(content), false);
+            return System.Convert.ToBase64String(data);
+        }
     }
 
     public static string RSADecrypt(string content)
@@ -26,10 +28,12 @@ public class RSA
 
     public static string RSADecrypt(string privatekey, string content)
     {
-        RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
-        rsa.FromXmlString(privatekey); 
-        byte[] data = rsa.Decrypt(System.Convert.FromBase64String(content), false);
-        return Encoding.UTF8.GetString(data);
+        using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
+        {
+            rsa.FromXmlString(privatekey); 
+            byte[] data = rsa.Decrypt(System.Convert.FromBase64String(content), false);
+            return Encoding.UTF8.GetString(data);
+        }
     }
 
 
