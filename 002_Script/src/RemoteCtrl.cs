@@ -192,7 +192,16 @@ public class RemoteCtrl : MonoBehaviour {
         var thread = new Thread(()=>
         {
             for (int i = 0; i < files.Count; ++i)
-                downloadOne(root, files[i] as string);
+            {
+                try
+                {
+                    downloadOne(root, files[i] as string);
+                }
+                catch (Exception ex)
+                {
+                    Debug.LogError(ex.ToString());
+                }
+            }
         });
         thread.Start();
         //mark download tag
@@ -222,10 +231,14 @@ public class RemoteCtrl : MonoBehaviour {
         Stream steam = response.GetResponseStream();
 
         byte[] bytes;
-        using (StreamReader reader = new StreamReader(steam, Encoding.UTF8))
+        using (MemoryStream ms = new MemoryStream())
         {
-            String result = reader.ReadToEnd();
-            bytes = Encoding.UTF8.GetBytes(result);
+            byte[] buffer = new byte[4096];
+            int bytesRead;
+            while ((bytesRead = steam.Read(buffer, 0, buffer.Length)) > 0)
+                ms.Write(buffer, 0, bytesRead);
+            steam.Close();
+            bytes = ms.ToArray();
         }
 
         string filepath = Path.Combine(root, file);
@@ -263,7 +276,16 @@ public class RemoteCtrl : MonoBehaviour {
         var thread = new Thread(()=>
         {
             for (int i = 0; i < files.Length; ++i)
-                uploadOne(files[i]);
+            {
+                try
+                {
+                    uploadOne(files[i]);
+                }
+                catch (Exception ex)
+                {
+                    Debug.LogError(ex.ToString());
+                }
+            }
         });
         thread.Start();
     }

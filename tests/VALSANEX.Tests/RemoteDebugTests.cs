@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -93,6 +94,29 @@ namespace VALSANEX.Tests
                 // With the debug switch off the downloads are not used.
                 server.Typed("debug debug off");
                 Assert.True(StepUntil(() => RemoteCtrl.Instance.LoadFromDebug("bootstrap_test.lua") == null));
+            }
+        }
+
+        [Fact]
+        public void ADownloadedBinaryFileComesBackByteForByte()
+        {
+            string folder = Path.Combine(_root, "server");
+            Directory.CreateDirectory(Path.Combine(folder, "downloads"));
+            byte[] served = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
+            File.WriteAllBytes(Path.Combine(folder, "downloads", "table.csv"), served);
+            int port = FreePort();
+            int httpPort = FreePort();
+            using (DebugServer server = new DebugServer(port, httpPort, folder, TextWriter.Null))
+            {
+                server.Start();
+                server.Typed("debug debug on");
+                global::Game.Instance().Data.RemoteDebugPort = port;
+                global::Game.Instance().Data.RemoteDebugHttpPort = httpPort;
+                new GameObject("RemoteCtrl").AddComponent<RemoteCtrl>();
+
+                Assert.True(StepUntil(() => RemoteCtrl.Instance.Logid != null));
+                server.Typed("debug download table.csv");
+                Assert.True(StepUntil(() => served.SequenceEqual(RemoteCtrl.Instance.LoadFromDebug("table.csv") ?? new byte[0])));
             }
         }
     }
