@@ -57,6 +57,7 @@ public class RenderTargetMgr : MonoBehaviour
         {
             _currentTarget.Release();
         }
+        Destroy(_currentTarget);
         _currentTarget = null;
         Camera.onPreRender -= OnCameraRenderBegin;
     }
@@ -74,6 +75,7 @@ public class RenderTargetMgr : MonoBehaviour
         if (_currentTarget != null)
         {
             _currentTarget.Release();
+            Destroy(_currentTarget);
             _width = (int)(Screen.width * factor);
             _height = (int)(Screen.height * factor);
             _currentTarget = new RenderTexture(_width, _height, 24, _format);
