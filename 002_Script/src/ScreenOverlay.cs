@@ -26,6 +26,15 @@ public class ScreenOverlay : MonoBehaviour
 		}
 	}
 
+	void OnDestroy()
+	{
+		if (screenMaterial != null)
+		{
+			Destroy(screenMaterial);
+			screenMaterial = null;
+		}
+	}
+
 	void OnGUI()
 	{
 		if (screenMaterial != null)
