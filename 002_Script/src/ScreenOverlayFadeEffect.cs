@@ -98,11 +98,18 @@ class ScreenOverlayFadeEffect {
 		{
 			return;
 		}
-		// The overlay is destroyed even when it was found on the camera rather than added, but
-		// only while the fade is running.
+		// An overlay added here is destroyed and one found on the camera gets its earlier enabled
+		// state back, but only while the fade is running.
 		if (m_kOverlay != null)
 		{
-			UnityEngine.Object.Destroy(m_kOverlay);
+			if (m_shouldRemove)
+			{
+				UnityEngine.Object.Destroy(m_kOverlay);
+			}
+			else
+			{
+				m_kOverlay.enabled = m_oriEnableState;
+			}
 			m_kOverlay = null;
 		}
 	}
