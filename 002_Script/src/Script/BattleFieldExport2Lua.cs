@@ -859,6 +859,11 @@ namespace Script
             ot.GetByType<float>(L, 2, out truePosX);
             ot.GetByType<float>(L, 3, out truePosZ);
             object[] args = battlefield.GetWarriors().GetWarriorsPoses(bOnlyCommander, truePosX, truePosZ);
+            if (!LuaDLL.lua_checkstack(L, args.Length))
+            {
+                ot.throwError(L, new Exception("lua stack overflow"));
+                return 0;
+            }
             for (int i = 0; i < args.Length; i++)
             {
                 ot.PushByType<object>(L, args[i]);
