@@ -76,7 +76,7 @@ namespace Script
                 LuaDLL.lua_pushnumber(L, 0);
                 LuaDLL.lua_pushnumber(L, 0);
                 LuaDLL.lua_pushnumber(L, 0);
-                return 0;
+                return 3;
             }
 
             // UnityTools.CalFocalPos derives the focal point from the camera. The result is
@@ -2785,7 +2785,12 @@ namespace Script
 
             int layer;
             translator.GetByType(L, 1, out layer);
-            Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+            Camera mainCamera = Camera.main;
+            if (mainCamera == null)
+            {
+                return 0;
+            }
+            Ray ray = mainCamera.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
             // Layer 0 means no filter: the ray uses the Physics.Raycast defaults, unlimited length
             // and the default raycast layers. Any other value selects that single layer with a
@@ -2994,8 +2999,8 @@ namespace Script
         }
 
         /// <summary>
-        /// Takes a Transform and a local x, y, z, multiplies that vector by the transform's
-        /// localToWorldMatrix, and returns the product as one Vector3.
+        /// Takes a Transform and a local x, y, z, turns that local point into a world point with
+        /// the transform's position, rotation and scale, and returns it as one Vector3.
         /// </summary>
         [MonoPInvokeCallback(typeof (LuaFunction))]
         public static int GetWorldPosFromLocal(IntPtr L)
@@ -3009,7 +3014,7 @@ namespace Script
             translator.GetByType(L, 2, out x);
             translator.GetByType(L, 3, out y);
             translator.GetByType(L, 4, out z);
-            Vector3 pos = t.localToWorldMatrix*new Vector3(x, y, z);
+            Vector3 pos = t.TransformPoint(new Vector3(x, y, z));
             translator.PushByType(L, pos);
             return 1;
         }
@@ -3406,8 +3411,9 @@ namespace Script
                     LuaDLL.lua_pushnumber(L, b.size.x);
                     LuaDLL.lua_pushnumber(L, b.size.y);
                     LuaDLL.lua_pushnumber(L, b.size.z);
+                    return 3;
                 }
-                return 3;
+                return 0;
             }
             catch (Exception e)
             {

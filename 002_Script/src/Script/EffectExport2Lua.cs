@@ -692,6 +692,10 @@ namespace Script
         {
             // Works only when the main camera has the bloom/DOF component. Otherwise the argument
             // is never read and nothing changes.
+            if (Camera.main == null)
+            {
+                return 0;
+            }
             FastMobilePostProcessing.FastMobileBloomDOF bloom = Camera.main.GetComponent<FastMobilePostProcessing.FastMobileBloomDOF>();
             if(bloom != null)
             {
