@@ -266,6 +266,10 @@ namespace Script
             translator.GetByType<long>(L, 1, out npcId);
 
             Character character = Singleton<CharacterManager>.Instance().GetCharacter(npcId);
+            if (character == null)
+            {
+                return 0;
+            }
             Vector3 dir = character.GetFinalForward();
             dir = dir.normalized;
             if (dir != Vector3.zero)
