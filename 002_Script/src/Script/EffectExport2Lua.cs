@@ -44,7 +44,7 @@ namespace Script
 
             // The index is only range-checked against the renderer's materials array. An
             // out-of-range or negative index returns early with nothing pushed and no texture
-            // loaded. The texture itself is applied through mr.material below.
+            // loaded. The texture itself is applied to the material at that index below.
             MeshRenderer mr = obj.GetComponent<MeshRenderer>();
             if (mr.materials == null || index < 0 || index >= mr.materials.Length)
             {
@@ -72,11 +72,11 @@ namespace Script
             {
                 string propertyName;
                 trans.GetByType(L, 5, out propertyName);
-                mr.material.SetTexture(propertyName, ResourceMgr.SyncLoadTexture(texName,isCached));
+                mr.materials[index].SetTexture(propertyName, ResourceMgr.SyncLoadTexture(texName,isCached));
             }
             else
             {
-                mr.material.mainTexture = ResourceMgr.SyncLoadTexture(texName, isCached);
+                mr.materials[index].mainTexture = ResourceMgr.SyncLoadTexture(texName, isCached);
             }
             return 0;
         }
