@@ -3304,7 +3304,7 @@ namespace Script
                 {
                     widget.pivot = pivot;
                 }
-                return 1;
+                return 0;
             }
             catch (Exception e)
             {
@@ -3330,7 +3330,7 @@ namespace Script
                 {
                     svView.contentPivot = pivot;
                 }
-                return 1;
+                return 0;
             }
             catch (Exception e)
             {
@@ -3356,7 +3356,7 @@ namespace Script
                 {
                     svView.movement = movement;
                 }
-                return 1;
+                return 0;
             }
             catch (Exception e)
             {
@@ -3382,7 +3382,7 @@ namespace Script
                 {
                     labComp.overflowMethod = overflow;
                 }
-                return 1;
+                return 0;
             }
             catch (Exception e)
             {
@@ -3463,7 +3463,7 @@ namespace Script
                 translator.GetByType(L, 2, out showDist);
                 var ctrl = go.AddComponent<LODCtrl>();
                 ctrl.showDist = showDist;
-                return 1;
+                return 0;
             }
             catch (Exception e)
             {
@@ -3495,7 +3495,7 @@ namespace Script
                 ctrl.showDist = showDist;
                 ctrl.bornPos = new Vector3(bornPosX, 0.0f, bornPosZ);
                 ctrl.hideInBornPos = hideInBornPos;
-                return 1;
+                return 0;
             }
             catch (Exception e)
             {

@@ -1224,7 +1224,7 @@ namespace Script
                 string key;
                 translator.GetByType(L, 1, out key);
                 PlayerPrefs.DeleteKey(key);
-                return 1;
+                return 0;
             }
             catch (Exception e)
             {
