@@ -82,6 +82,11 @@ public class ScriptMgr : Singleton<ScriptMgr>
     {
         SafeLoadLuaScript("init");
         object[] result = SafeLoadLuaScript(scriptBootstrap);
+        if (result == null || result.Length == 0)
+        {
+            mapLuaFunction.Clear();
+            return;
+        }
         m_scriptEntry = (LuaTable)result[0];
 
         LuaFunction initFunc;
@@ -121,8 +126,9 @@ public class ScriptMgr : Singleton<ScriptMgr>
         }
         if (m_unregisterKeys.Count > 0)
         {
-            for (int i = 0, length = m_unregisterKeys.Count; i < length; ++i)
-                m_uiUnregisterFunc.Call(m_unregisterKeys[i]);
+            if (m_uiUnregisterFunc != null)
+                for (int i = 0, length = m_unregisterKeys.Count; i < length; ++i)
+                    m_uiUnregisterFunc.Call(m_unregisterKeys[i]);
             m_unregisterKeys.Clear();
         }
     }
@@ -241,13 +247,17 @@ public class ScriptMgr : Singleton<ScriptMgr>
     {
         if (m_scriptState != null)
         {
-            m_scriptEntry.Dispose();
+            if (m_scriptEntry != null)
+                m_scriptEntry.Dispose();
+            m_scriptEntry = null;
             m_scriptState.gc();
 
             m_scriptState.Close();
             m_scriptState.Dispose();
+            m_scriptState = null;
 
             m_pollFunc = null;
+            m_processBattleServerFunc = null;
             m_updateFunc = null;
             m_traceFunc = null;
             m_uiEventFunc = null;

@@ -87,6 +87,17 @@ return entry");
         }
 
         [Fact]
+        public void ABootstrapThatDoesNotLoadSetsTheLuaErrorState()
+        {
+            new GameObject("Game").AddComponent<global::Game>();
+            LuaUab.Write("bootstrap_bad", "this is not lua");
+
+            ScriptMgr.Instance().Init("bootstrap_bad");
+            Assert.False(ScriptMgr.Instance().initialized);
+            Assert.Equal(CLIENT_INIT_ERROR_STATE.CLIENT_INIT_ERROR_STATE_LUA, global::Game.Instance().GetInitializer().ErrorState);
+        }
+
+        [Fact]
         public void LuaControllerUiBootsTheUiBootstrapAndTicksItWithFramesAndUiEvents()
         {
             // LuaController_UI runs only where there is no Game: a Game that has gone counts as none.
