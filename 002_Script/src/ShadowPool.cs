@@ -36,7 +36,7 @@ public class ShadowPool : MonoBehaviour
 
     void Start()
     {
-        gameObject.transform.position.Set(0, 0, 0);
+        gameObject.transform.position = Vector3.zero;
 
         gameObject.AddComponent<MeshFilter>();
         gameObject.AddComponent<MeshRenderer>();
@@ -150,10 +150,10 @@ public class ShadowPool : MonoBehaviour
 
         if (m_eMtlType == ShadowMaterial.SM_ATLAS)
         {
-            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex)].Set((miliIndex - 1) / 4.0f, 0);
-            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 1].Set((miliIndex - 1) / 4.0f, 1);
-            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 2].Set(miliIndex / 4.0f, 1);
-            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 3].Set(miliIndex / 4.0f, 0);
+            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex)].Set(miliIndex / 4.0f, 0);
+            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 1].Set(miliIndex / 4.0f, 1);
+            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 2].Set((miliIndex + 1) / 4.0f, 1);
+            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 3].Set((miliIndex + 1) / 4.0f, 0);
         }
         else if (m_eMtlType == ShadowMaterial.SM_TEXTURE)
         {
