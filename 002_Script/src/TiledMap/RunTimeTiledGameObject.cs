@@ -75,6 +75,7 @@ namespace TiledMap
             GameObject obj = UnityEngine.GameObject.Instantiate<GameObject>(m_kGo);
             obj.transform.parent = rootNode.transform;
             RunTimeTiledGameObject gameObj = new RunTimeTiledGameObject(obj, m_eItemType, m_kBounds);
+            gameObj.m_kLevelSetter = obj.GetComponentInChildren<TiledpropLevelSetter>();
             return gameObj;
         }
 
