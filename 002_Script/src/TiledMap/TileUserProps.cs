@@ -90,6 +90,7 @@ namespace TiledMap
         {
             m_xIndex = x;
             m_zIndex = z;
+            m_bound = this._CreateBounds(new Vector3((float)x, 0f, (float)z), m_eTiledItemSize);
             return;
         }
 
