@@ -86,7 +86,7 @@ namespace TiledMap
             for (int i = 0; i < tile.m_nTiledItemIndex.Count; ++i)
             {
                 GameObject go = GameObject.Instantiate(m_kTiledItems[tile.m_nTiledItemIndex[i]].m_kTilePrefab) as GameObject;
-                go.transform.position = new Vector3(xIndex, 0, zIndex);
+                go.transform.position = new Vector3(xIndex * TILE_X_SIZE, 0, zIndex * TILE_Z_SIZE);
             }
         }
     }
