@@ -67,7 +67,7 @@ namespace TiledMap
             {
                 Debug.LogError(" Load Failed ! Battlefield/Buzhen/shade_tex");
             }
-            mainTexture.wrapMode = TextureWrapMode.Repeat;
+            if (mainTexture != null) mainTexture.wrapMode = TextureWrapMode.Repeat;
             m_occupiedMtl.mainTexture =  mainTexture;
             m_occupiedMtl.SetColor("_Color",color);
             m_occupiedMtl.renderQueue = 3010;
@@ -81,7 +81,7 @@ namespace TiledMap
             {
                 Debug.LogError(" Load Failed ! Battlefield/Buzhen/shade_01_tex");
             }
-            mainTexture.wrapMode = TextureWrapMode.Repeat;
+            if (mainTexture != null) mainTexture.wrapMode = TextureWrapMode.Repeat;
             m_unOccupiedMtl.mainTexture = mainTexture;
             m_unOccupiedMtl.SetColor("_Color",color);
             m_unOccupiedMtl.renderQueue = 3010;
@@ -145,6 +145,16 @@ namespace TiledMap
             {
                 GameObject.Destroy(m_kObj);
                 m_kObj = null;
+            }
+            if (m_occupiedMtl != null)
+            {
+                GameObject.Destroy(m_occupiedMtl);
+                m_occupiedMtl = null;
+            }
+            if (m_unOccupiedMtl != null)
+            {
+                GameObject.Destroy(m_unOccupiedMtl);
+                m_unOccupiedMtl = null;
             }
         }
 
