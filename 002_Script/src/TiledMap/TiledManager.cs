@@ -133,7 +133,19 @@ namespace TiledMap
 
             m_kChunks = null;
 
+            foreach (TiledGridView kGridView in m_kGridViews.Values)
+            {
+                kGridView.Destroy();
+            }
             m_kGridViews.Clear();
+            foreach (LineRenderer boundLine in m_kBoundaries.Values)
+            {
+                if (boundLine != null)
+                {
+                    GameObject.Destroy(boundLine.material);
+                    GameObject.Destroy(boundLine.gameObject);
+                }
+            }
             m_kBoundaries.Clear();
 
             Resources.UnloadUnusedAssets();
@@ -406,7 +418,7 @@ namespace TiledMap
                     {
                         Vector3 gridPos = kGridView.GetGridPos(i, j);
 
-                        if (IsPositionOccupied(0, (int)(gridPos.x / 2.0f), (int)(gridPos.z / 2.0f), eTiledItemSize.eSize_1X1))
+                        if (IsPositionOccupied(0, Mathf.FloorToInt(gridPos.x / 2.0f), Mathf.FloorToInt(gridPos.z / 2.0f), eTiledItemSize.eSize_1X1))
                         {
                             kGridView.SetOccupied(i, j);
                         }
@@ -504,6 +516,7 @@ namespace TiledMap
             LineRenderer boundLine = m_kBoundaries[id];
             if (boundLine != null)
             {
+                GameObject.Destroy(boundLine.material);
                 GameObject.Destroy(boundLine.gameObject);
             }
 
