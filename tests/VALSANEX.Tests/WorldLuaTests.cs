@@ -105,6 +105,27 @@ function entry.finish() cs.SetTileManager(false) end");
             Assert.NotSame(manager, TiledManager.Instance());
         }
 
+        [Fact]
+        public void APropWithAnUnregisteredResourceDoesNotStopTheOnesAfterItLoading()
+        {
+            Resources.Register("WildCity/city_lv1", typeof(UIWildCityKingdomController));
+            MainCamera(new Vector3(41, 30, 20), new Vector3(41, 0, 41));
+            ScriptMgr mgr = Boot(@"
+function entry.setup()
+    cs.SetTileManager(true)
+    cs.AddUserPropResMap(11, 'WildCity/city_lv1')
+    cs.LoadTileScene('WildCity/chunk', 'WildCity/chunk', 'WildCity/chunk', 'WildCity/chunk')
+    cs.AddUserProps(1002, 5, 19, 20, 'bad', 99, 1, true, 2, 0, false, 1, false, 0)
+    cs.AddUserProps(1001, 5, 21, 20, 'fort', 11, 1, true, 2, 0, false, 1, false, 0)
+end
+function entry.Update() cs.UpdateTileScene() end
+function entry.building() return cs.GetUserPropGameObject(1001) end");
+
+            mgr.CallLua("setup");
+            mgr.Update(1, 0f, 0f, 0.02f);
+            Assert.NotNull(mgr.CallLua("building"));
+        }
+
         // J15: roads between the scene's cities; a troop made, set off and followed from Lua.
         [Fact]
         public void CrossServerPathsAndTroopsFromLua()

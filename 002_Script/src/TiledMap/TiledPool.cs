@@ -146,6 +146,10 @@ namespace TiledMap
                     }
                 }
                 GameObject go3 = LoadUserProp(propResID, id, iType);
+                if (go3 == null)
+                {
+                    return null;
+                }
                 go3.transform.parent = m_kPropRootNode.transform;
                 RunTimeTiledGameObject go4 = new RunTimeTiledGameObject(go3, itemSize, eTiledItemType.eTile_Props);
                 if (go4.GetKingdomController() != null)
@@ -167,6 +171,10 @@ namespace TiledMap
             }
             
             GameObject go = LoadUserProp(propResID, id, iType);
+            if (go == null)
+            {
+                return null;
+            }
             go.transform.parent = m_kPropRootNode.transform;
             instances = new List<RunTimeTiledGameObject>();
             RunTimeTiledGameObject runTimeOberj = new RunTimeTiledGameObject(go, itemSize, eTiledItemType.eTile_Props);
