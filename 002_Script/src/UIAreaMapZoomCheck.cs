@@ -18,7 +18,7 @@ public class UIAreaMapZoomCheck : MonoBehaviour {
             TouchPhase ph1 = first.phase;
             TouchPhase ph2 = second.phase;
 
-            if (ph1 == TouchPhase.Began && ph2 == TouchPhase.Began) {
+            if (ph1 == TouchPhase.Began || ph2 == TouchPhase.Began) {
                 m_oriDistance = (first.position - second.position).magnitude;
             }
             else if (ph1 == TouchPhase.Moved || ph2 == TouchPhase.Moved) {
