@@ -31,7 +31,9 @@ public class UICheckbox : MonoBehaviour {
             return;
         }
         m_IsChecked = bCheck;
-        m_kCheckMark.SetActive(bCheck);
+        if (m_kCheckMark != null) {
+            m_kCheckMark.SetActive(bCheck);
+        }
     }
 
 }
