@@ -383,7 +383,7 @@ public class UILoginViewNew : MonoBehaviour
                 progress_text = string.Format("{2}%  {0:N2}MB/{1:N2}MB", progress.CurrentDownloadSize / 1024.0f / 1024.0f, progress.TotalDownloadableSize / 1024.0f / 1024.0f, progress.CurrentDownloadSize * 100 / progress.TotalDownloadableSize);
             }
             m_kLabInitInfo.text = GetLocalString("DownloadingUab") + progress_text;
-            m_kSliderLoading.value = progress.CurrentDownloadSize / (progress.TotalDownloadableSize * 1.0f);
+            m_kSliderLoading.value = progress.TotalDownloadableSize > 0 ? progress.CurrentDownloadSize / (progress.TotalDownloadableSize * 1.0f) : 0f;
         }
         else if (m_nInitState == VALSANEX.Game.CLIENT_INIT_STATE.DecompressingUab)
         {
@@ -627,11 +627,13 @@ public class UILoginViewNew : MonoBehaviour
 
     void OnClickServerList(GameObject go)
     {
+        m_bShowServerList = m_kSelectServer != null && m_kSelectServer.activeSelf;
         _SetShowServerList(!m_bShowServerList);
     }
 
     void _SetShowServerList(bool bShow)
     {
+        m_bShowServerList = bShow;
         ShowSelectServers(bShow);
     }
 
