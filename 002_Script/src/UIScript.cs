@@ -421,6 +421,18 @@ public class UIScript : MonoBehaviour
 
         if (m_onAnimationEvent != null)
             m_onAnimationEvent.Dispose();
+
+        if (m_LateUpdateFunc != null)
+            m_LateUpdateFunc.Dispose();
+
+        if (m_onEnableFunc != null)
+            m_onEnableFunc.Dispose();
+
+        if (m_onToggle != null)
+            m_onToggle.Dispose();
+
+        if (m_onRefresh != null)
+            m_onRefresh.Dispose();
     }
 
     /// <summary>
