@@ -138,9 +138,9 @@ public class UT_CaptureCamera : MonoBehaviour {
 		Vector2 start;
 		start = new Vector2();
 		start.x = screenLeftPos.x;
-		// The y is measured from the top. Corners projected at (100, 200) and (300, 350) on a
-		// 1000-pixel-high screen give a rect at (100, 650) sized 200 by 150.
-		start.y = Screen.height - screenLeftPos.y - screenSize.y;
+		// The y is measured from the bottom, as ReadPixels expects. Corners projected at (100, 200)
+		// and (300, 350) on a 1000-pixel-high screen give a rect at (100, 200) sized 200 by 150.
+		start.y = screenLeftPos.y;
 		
 		return new Rect(start.x, start.y, screenSize.x, screenSize.y);
 	}
