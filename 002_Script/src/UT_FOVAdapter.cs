@@ -61,7 +61,10 @@ public class UT_FOVAdapter : MonoBehaviour
         else
         {
             m_kCamera = gameObject.GetComponent<Camera>();
-            m_kCamera.fieldOfView = fov;
+            if (m_kCamera != null)
+            {
+                m_kCamera.fieldOfView = fov;
+            }
         }
     }
 }
