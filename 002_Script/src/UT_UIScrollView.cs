@@ -613,7 +613,7 @@ public class UT_UIScrollView : MonoBehaviour {
         {
             if (mAllItemInView)
             {
-                mLimitScroll.x = -mColumn * mItemWidth;
+                mLimitScroll.x = 0;
                 mLimitItem.x = mColumn * mItemWidth;
             }
             else
@@ -626,7 +626,7 @@ public class UT_UIScrollView : MonoBehaviour {
         {
             if (mAllItemInView)
             {
-                mLimitScroll.y = mRow * mItemHeight;
+                mLimitScroll.y = 0;
                 mLimitItem.y = -mRow * mItemHeight;
             }
             else
@@ -782,6 +782,7 @@ public class UT_UIScrollView : MonoBehaviour {
             mSpringPanel.target = mPanelTransform.localPosition + offset;
             mSpringPanel.enabled = true;
             mSpringMoving = true;
+            mPanel.onClipMove -= OnMove;
             mPanel.onClipMove += OnMove;
         }
         else
