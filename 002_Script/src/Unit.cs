@@ -48,6 +48,7 @@ public class Unit : FSMControl
 	private int m_nFrameCount = 0;
 	private const int FRAME_LOD_COUNT = 2;
 	private const float UPDATE_LOD_SQRT_DIST = 640000f;
+	private float m_fLODMoveDelta = 0f;
 
 	public Unit(GameObject kGo, Warrior kGroup, int nIndex,EMILITYPE miliType, bool initPosRot = true)
     {
@@ -166,11 +167,17 @@ public class Unit : FSMControl
 
 		if (_ShouldChangePosRot())
 		{
-			if ((m_kWarrior.GetCullState() == eWarriorCullState.Cull_Not_In_View_Field && m_nFrameCount == FRAME_LOD_COUNT)
-				|| m_kWarrior.GetCullState() == eWarriorCullState.Cull_In_Frustum)
+			eWarriorCullState eCull = m_kWarrior.GetCullState();
+			if (eCull == eWarriorCullState.Cull_Not_In_View_Field || eCull == eWarriorCullState.Cull_In_Frustum)
 			{
-				UpdateMove(fDelta);
-				UpdateRotation(fDelta);
+				m_fLODMoveDelta += fDelta;
+			}
+			if ((eCull == eWarriorCullState.Cull_Not_In_View_Field && m_nFrameCount == FRAME_LOD_COUNT)
+				|| eCull == eWarriorCullState.Cull_In_Frustum)
+			{
+				UpdateMove(m_fLODMoveDelta);
+				UpdateRotation(m_fLODMoveDelta);
+				m_fLODMoveDelta = 0f;
 			}
 		}
 

@@ -271,6 +271,26 @@ return entry";
         }
 
         [Fact]
+        public void InMultiplayerAWarriorOutOfTheCamerasViewMarchesAtFullSpeed()
+        {
+            string commander = "Soldier/Commander" + Guid.NewGuid().ToString("N");
+            BattleFormationManager.AddMilitypeInfo(commander, "Soldier/Unit", "", 1f, 1f, 1f, false, true, "", "", 0, false);
+            m_bf.InitBattle(true, 1, 1, false, false, 0f, -1f, 0f, ESIDE.SIDE_RED);
+            m_bf.AddFormation(1, 5, 5, 5, "0,0;1,-1;-1,-1;1,-2;-1,-2", MilitypeID(m_bf, commander).ToString());
+            // Far behind the camera: its units move on one frame in four, with the time of all four.
+            m_bf.GetWarriors().AddWarrior(1, ESIDE.SIDE_BLUE, 0f, -500f, 100f, 100f, 1, EMILITYPE.MT_GONG, 0, false, 1, false, "", 1f);
+            Step(2);
+            m_bf.OnBattleStarted();
+            m_bf.GetWarriors().BeginFight(1);
+            Warrior w = W(1);
+            m_bf.SetWarriorAction(1, WarriorGroupAction.GA_MOVE);
+            w.CommanderGoto(new Vector3(-20f, 0f, -500f), 2f);
+            Step(10);
+            Assert.Equal(eWarriorCullState.Cull_Not_In_View_Field, w.GetCullState());
+            Assert.InRange(w.GetCommander().GetPosX(), -10.6f, -9.4f);
+        }
+
+        [Fact]
         public void ACameraTweenSetsOffFromWhereTheCameraIsAndOverlappingTweensLeaveItDraggable()
         {
             m_bf.InitBattle(false, 1, 1, false, false, 0f, -1f, 0f, ESIDE.SIDE_RED);
