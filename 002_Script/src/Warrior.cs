@@ -1068,7 +1068,7 @@ public class Warrior {
                     }
                     else
                     {
-                        offert = m_kFormation.GetPosG(nAliveCount - nNeedChange);
+                        offert = m_kFormation.GetPosG(nAliveCount + nNeedChange);
                     }
                     
                     m_lsUnits[i].Revive(offert, m_lsUnits[0].GetDir());                  
