@@ -219,6 +219,9 @@ namespace VALSANEX.Tests
             timer.Resume();
             step(0.5f, 1);
             step(0.5f, 2);
+            // The next cycles take the full 2 s again.
+            step(1f, 2);
+            step(1f, 3);
             Assert.Equal("tick", fired[0]);
             Engine.Reset();
         }

@@ -1,7 +1,7 @@
 /*
  * Runs a repeating callback on game time from a TimeManager. Initialize records the start time,
- * and Update fires once the interval has passed and then restarts the count. Pause shrinks the
- * interval to the time left, and Resume restarts it from that moment. All state lives in pData, so
+ * and Update fires once the interval has passed and then restarts the count. Pause keeps the
+ * time already elapsed, and Resume counts on from it with the same interval. All state lives in pData, so
  * Initialize must come first, and as a struct each call changes only the instance it is called on.
  */
 using UnityEngine;
@@ -50,10 +50,11 @@ namespace XEngine
         /// </summary>
         public void Pause()
         {
+            // While paused, StartTime holds the time already elapsed: with start 10, delay 5 and
+            // now 12 it becomes 2, and Resume counts on from it, keeping the full interval.
+            if (!pData.Pause)
+                pData.StartTime = _GetCurTime(pData.IgnoreTimeScale) - pData.StartTime;
             pData.Pause = true;
-            // Stores the time left instead of the full interval: with start 10, delay 5 and now 12
-            // it becomes 3, and Resume counts that from the resume time.
-            pData.DelayTime = pData.StartTime + pData.DelayTime - _GetCurTime(pData.IgnoreTimeScale);
         }
 
         /// <summary>
@@ -61,8 +62,9 @@ namespace XEngine
         /// </summary>
         public void Resume()
         {
+            float fNow = _GetCurTime(pData.IgnoreTimeScale);
+            pData.StartTime = pData.Pause ? fNow - pData.StartTime : fNow;
             pData.Pause = false;
-            pData.StartTime = _GetCurTime(pData.IgnoreTimeScale);
         }
 
         /// <summary>
