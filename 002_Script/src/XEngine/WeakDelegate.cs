@@ -9,6 +9,8 @@ namespace XEngine
 		private WeakReference pDelegateRef;
 		//store method info
 		private WeakReference pMethodRef;
+		//keeps the method info alive for the lifetime of this callback
+		private MethodInfo pMethod;
 		//params
 		private Object[] arParam;
 
@@ -16,6 +18,7 @@ namespace XEngine
 		{
 			pDelegateRef = new WeakReference(delegateObj);
 			pMethodRef = new WeakReference(method);
+			pMethod = method;
 
 			arParam = new Object[] { param };
 		}
@@ -24,6 +27,7 @@ namespace XEngine
 		{
 			pDelegateRef = new WeakReference(delegateObj);
 			pMethodRef = new WeakReference(method);
+			pMethod = method;
 			arParam = null;
 		}
 
