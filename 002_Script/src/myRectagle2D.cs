@@ -114,8 +114,8 @@ public class myRectagle2D
     {
         m_kCenter = kPos;
 
-        // Each stored corner is rotated about the world origin by the turn that maps +Z onto kDir,
-        // then moved by kPos; scale stays 1.
+        // Each stored corner, taken relative to the centre it was built around, is rotated by the
+        // turn that maps +Z onto kDir, then moved by kPos; scale stays 1.
         Matrix4x4 kMatrix;
         kMatrix = new Matrix4x4();
 
@@ -125,9 +125,10 @@ public class myRectagle2D
 
         kMatrix.SetTRS(kPos, kRot, Vector3.one);
 
+        Vector3 kLocalCenter = (m_arrPointsLocal[0] + m_arrPointsLocal[2]) * 0.5f;
         for (int i = 0; i < ms_nPoints; ++i)
         {
-            m_arrPointsGlobal[i] = kMatrix.MultiplyPoint(m_arrPointsLocal[i]);
+            m_arrPointsGlobal[i] = kMatrix.MultiplyPoint(m_arrPointsLocal[i] - kLocalCenter);
         }
 
         UpdateEdgeArray();
