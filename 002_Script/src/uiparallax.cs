@@ -30,6 +30,7 @@ public class UIParallax : MonoBehaviour {
         qualityLevel = QualityManager.Instance().GetQualityLevel();
         initRot = transform.rotation.eulerAngles;
         initPos = transform.localPosition;
+        _editorMode = editorMode;
 
         if (SystemInfo.supportsGyroscope)
             Input.gyro.enabled = true;
@@ -40,6 +41,7 @@ public class UIParallax : MonoBehaviour {
 		// Runs once at Start, so only a touch already held then can trigger the vibration.
 		if (Input.touchPressureSupported && Input.touchCount>0) 
 		{
+			PRESSURE_MAX = Input.GetTouch(0).maximumPossiblePressure;
 			if (Input.GetTouch(0).pressure >= PRESSURE_MAX)
 				Handheld.Vibrate();
 		}
@@ -76,7 +78,7 @@ public class UIParallax : MonoBehaviour {
                 float tiltX = Input.gyro.gravity.x * ratio;
                 float tiltY = Input.gyro.gravity.y * ratio;
                 // Example: gravity x 0.5, ratio 2 and width 1000 give 0.5*2/1000*2 = 0.002.
-                transform.position = initPos + new Vector3(tiltX / Screen.width * ratio, tiltY / Screen.width * ratio, 0);
+                transform.localPosition = initPos + new Vector3(tiltX / Screen.width * ratio, tiltY / Screen.width * ratio, 0);
             }
             else
             {

@@ -35,6 +35,7 @@ namespace UnityEngine
         public int tapCount { get; set; }
         public float deltaTime { get; set; }
         public float pressure { get; set; }
+        public float maximumPossiblePressure { get; set; }
     }
 
     // No sensor here: gravity is what the host sets.
