@@ -37,17 +37,21 @@ public class UITextureFastBlur : MonoBehaviour {
 			return;
 		}
 		Texture2D t2d = tex.mainTexture as Texture2D;
-		// FastBlur gets 2 iterations here whatever iterations holds; the source must be a readable
+		// FastBlur gets the requested iteration count; the source must be a readable
 		// Texture2D because its pixels are copied.
-		tex.mainTexture = FastBlur(t2d,blurSize,2);
+		tex.mainTexture = FastBlur(t2d,blurSize,iterations);
 	}
 
 	Texture2D FastBlur (Texture2D image, int blurSize, int iterations) {
 		// Each call allocates new textures; source holds a pass's input and blurred its output,
 		// which is copied back after every pass.
+		Texture2D previous = blurred;
 		blurred = new Texture2D(image.width, image.height);
 		source = new Texture2D(image.width, image.height);
 		source.SetPixels32(image.GetPixels32());
+		if (previous != null) {
+			Destroy(previous);
+		}
 		for (int i = 0; i < iterations; i++) {
 			BlurImage(blurSize, true);
 			source.SetPixels32(blurred.GetPixels32());
@@ -55,6 +59,8 @@ public class UITextureFastBlur : MonoBehaviour {
 			source.SetPixels32(blurred.GetPixels32());
 		}
 		blurred.Apply();
+		Destroy(source);
+		source = null;
 		return blurred;
 	}
 	
@@ -66,13 +72,13 @@ public class UITextureFastBlur : MonoBehaviour {
 			for (int y = 0; y < h; y++) {
 				for (int x = 0; x < w; x++) {
 					ResetPixel();
-					// The forward loop reads x to x+blurSize-1 and the backward loop x down to
-					// x-blurSize+1 but never column 0, so x counts twice. Example: blurSize 3 and
-					// x 5 read 5,6,7,5,4,3.
+					// The forward loop reads x to x+blurSize-1 and the backward loop x-1 down to
+					// x-blurSize+1, stopping at column 0. Example: blurSize 3 and
+					// x 5 read 5,6,7,4,3.
 					for (int ix = x; ix < x + blurSize && ix < w; ix++) {
 						AddPixel(source.GetPixel(ix, y));
 					}
-					for (int ix = x; ix > x - blurSize && ix > 0; ix--) {
+					for (int ix = x - 1; ix > x - blurSize && ix >= 0; ix--) {
 						AddPixel(source.GetPixel(ix, y));
 					}
 					CalcPixel();
@@ -90,7 +96,7 @@ public class UITextureFastBlur : MonoBehaviour {
 					for (int iy = y; iy < y + blurSize && iy < h; iy++) {
 						AddPixel(source.GetPixel(x, iy));
 					}
-					for (int iy = y; iy > y - blurSize && iy > 0; iy--) {
+					for (int iy = y - 1; iy > y - blurSize && iy >= 0; iy--) {
 						AddPixel(source.GetPixel(x, iy));
 					}			
 					CalcPixel();
