@@ -33,7 +33,9 @@ namespace VALSANEX
             {
                 if (assetName == null)
                 {
-                    tObj = _ab.LoadAllAssets<T>()[0];
+                    T[] all = _ab.LoadAllAssets<T>();
+                    if (all != null && all.Length > 0)
+                        tObj = all[0];
                 }
                 else
                 {
