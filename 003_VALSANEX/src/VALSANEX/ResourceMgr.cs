@@ -364,12 +364,12 @@ namespace VALSANEX
             else
                 fullPath = "file://" + Application.streamingAssetsPath + "/" + resPath;
             WWW a = new WWW(fullPath);
+            while (!a.isDone) { }
             if (a.error != null)
             {
                 Debug.LogError("error : " + fullPath);
                 return string.Empty;
             }
-            while (!a.isDone) { }
             return a.text;
         }
 
@@ -443,7 +443,7 @@ namespace VALSANEX
             if (_assetsRedirectMap != null && _assetsRedirectMap.ContainsKey(resPath))
             {
                 AssetRedirectItem item = _assetsRedirectMap[resPath];
-                return SyncLoadAssetFromStreamingFolder<GameObject>(item.BundleName, item.RedirectAssetPath, true, true);
+                return SyncLoadAssetFromStreamingFolder<GameObject>(item.BundleName, item.RedirectAssetPath, instantiate, addToCache);
             }
             return SyncLoadResourceBase<GameObject>(resPath, instantiate, addToCache);
         }
