@@ -287,7 +287,7 @@ namespace VALSANEX.Game
             _sdk.InitSdk();
             while (!_sdk.Data.IsSdkInited)
             {
-                yield break;
+                yield return null;
             }
 
             WrappedDataSDK.InitSdk();
@@ -505,7 +505,7 @@ namespace VALSANEX.Game
                 _downloadProgress.CurrentDownloadSize = _downloader.CurrentDownloadSize;
 
                 int currentDownloadStep = System.Convert.ToInt32(Math.Pow(2, LastDownloadStep));
-                if (_downloadProgress.CurrentDownloadSize > currentDownloadStep * 1024 * 1024)
+                if (_downloadProgress.CurrentDownloadSize > (long)currentDownloadStep * 1024 * 1024)
                 {
                     LastDownloadStep += 1;
                     WrappedDataSDK.DownloadingUabs(_downloadProgress.CurrentDownloadSize);
