@@ -829,31 +829,31 @@ namespace Script
             {
                 GameObject child;
                 GameObject parent;
-                float offset;
-                float oset = 0;
-                float lpososet = 0;
+                float factor;
+                float offsetX = 0;
+                float offsetY = 0;
                 translator.GetByType(L, 1, out child);
                 translator.GetByType(L, 2, out parent);
-                translator.GetByType(L, 3, out offset);
+                translator.GetByType(L, 3, out factor);
                 // Optional arguments are read only when the stack holds them, so a call with three
                 // arguments leaves both nudges at 0.
                 if (LuaDLL.lua_gettop(L) > 3)
                 {
-                    translator.GetByType(L, 4, out oset);
+                    translator.GetByType(L, 4, out offsetX);
                 }
                 if (LuaDLL.lua_gettop(L) > 4)
                 {
-                    translator.GetByType(L, 5, out lpososet);
+                    translator.GetByType(L, 5, out offsetY);
                 }
                 // The factor scales every component. A reference at (10, 4, 0) with factor 0.5
                 // gives (5, 2, 0), and factor 1 copies the position.
-                child.transform.position = parent.transform.position*offset;
-                // The local position is rewritten only when a nudge is nonzero. With oset 3 and
-                // lpososet -1, a local position of (5, 2, 0) becomes (8, 1, 0); z never changes.
-                if (oset != 0 || lpososet != 0)
+                child.transform.position = parent.transform.position*factor;
+                // The local position is rewritten only when a nudge is nonzero. With offsetX 3 and
+                // offsetY -1, a local position of (5, 2, 0) becomes (8, 1, 0); z never changes.
+                if (offsetX != 0 || offsetY != 0)
                 {
-                    child.transform.localPosition = new Vector3(child.transform.localPosition.x + oset,
-                                                                child.transform.localPosition.y + lpososet,
+                    child.transform.localPosition = new Vector3(child.transform.localPosition.x + offsetX,
+                                                                child.transform.localPosition.y + offsetY,
                                                                 child.transform.localPosition.z);
                 }
                 return 0;
@@ -875,13 +875,13 @@ namespace Script
             try
             {
                 GameObject child;
-                float oset = 0;
-                float lpososet = 0;
+                float offsetX = 0;
+                float offsetY = 0;
                 translator.GetByType(L, 1, out child);
-                translator.GetByType(L, 2, out oset);
-                translator.GetByType(L, 3, out lpososet);
-                child.transform.localPosition = new Vector3(child.transform.localPosition.x + oset,
-                                                            child.transform.localPosition.y + lpososet,
+                translator.GetByType(L, 2, out offsetX);
+                translator.GetByType(L, 3, out offsetY);
+                child.transform.localPosition = new Vector3(child.transform.localPosition.x + offsetX,
+                                                            child.transform.localPosition.y + offsetY,
                                                             child.transform.localPosition.z);
                 return 0;
             }

@@ -528,8 +528,8 @@ namespace Script
             {
                 string objName;
                 trans.GetByType(L, 1, out objName);
-                float sousceX;
-                trans.GetByType(L, 2, out sousceX);
+                float srcX;
+                trans.GetByType(L, 2, out srcX);
                 float srcZ;
                 trans.GetByType(L, 3, out srcZ);
                 float dstX;
@@ -557,7 +557,7 @@ namespace Script
                 // y is fixed at 0. For example, (1, 2) to (5, 2) flies from (1, 0, 2) to (5, 0,
                 // 2). Argument order after the points matches AddBattleBullet, shifted by the
                 // coordinate count.
-                bullet.SetBullet(new Vector3(sousceX, 0, srcZ),
+                bullet.SetBullet(new Vector3(srcX, 0, srcZ),
                     new Vector3(dstX, 0, dstZ), 
                     speed, heightScale, 
                     spawnEffectName, flyingBulletName, hitEffectName,
@@ -581,8 +581,8 @@ namespace Script
             {
                 string objName;
                 trans.GetByType(L, 1, out objName);
-                float sousceX;
-                trans.GetByType(L, 2, out sousceX);
+                float srcX;
+                trans.GetByType(L, 2, out srcX);
                 float srcY;
                 trans.GetByType(L, 3, out srcY);
                 float srcZ;
@@ -612,7 +612,7 @@ namespace Script
                 Bullet bullet = obj.AddComponent<Bullet>();
                 // Full 3D variant: each end takes three coordinates, so the trailing arguments
                 // start at index 8 instead of 6.
-                bullet.SetBullet(new Vector3(sousceX, srcY, srcZ),
+                bullet.SetBullet(new Vector3(srcX, srcY, srcZ),
                     new Vector3(dstX, dstY, dstZ),
                     speed, heightScale, 
                     spawnEffectName, flyingBulletName, hitEffectName,

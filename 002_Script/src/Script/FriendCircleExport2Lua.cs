@@ -347,12 +347,12 @@ namespace Script
                 
                 translator.GetByType(L, 1, out scrollView);
 
-                float okhemoffsetX;
-                translator.GetByType(L, 2, out okhemoffsetX);
-                float okhemoffsetY;
-                translator.GetByType(L, 3, out okhemoffsetY);
+                float clipOffsetX;
+                translator.GetByType(L, 2, out clipOffsetX);
+                float clipOffsetY;
+                translator.GetByType(L, 3, out clipOffsetY);
 
-                scrollView.clipOffset = new Vector2(okhemoffsetX, okhemoffsetY);
+                scrollView.clipOffset = new Vector2(clipOffsetX, clipOffsetY);
                 return 0;
             }
             catch (Exception e)
