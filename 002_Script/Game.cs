@@ -187,7 +187,7 @@ public partial class Game : IGame
         return ResourceMgr.GetUabResourceMap().ResVersion;
     }
 
-    // The steps 004 defines, in order; extraction only when this package's assets are not out yet.
+    // The steps GameInitializer defines, in order; extraction only when this package's assets are not out yet.
     private class StartInitializer : GameInitializer
     {
         public StartInitializer(SystemInitializer sysInit, SdkInterfaceBase sdk) : base(sysInit, sdk)

@@ -502,8 +502,8 @@ public class UILoginViewNew : MonoBehaviour
     {
         m_bFinish = true;
         m_kLabInitInfo.text = string.Empty;
-        ConnectionInfo cifno = SYSServerSystem.Instance().GetConnectionInfo();
-        if (cifno.state == 2)
+        ConnectionInfo connInfo = SYSServerSystem.Instance().GetConnectionInfo();
+        if (connInfo.state == 2)
         {
             SYSServerSystem.Instance().ResetServerState(2);
         }
