@@ -150,10 +150,10 @@ public class ShadowPool : MonoBehaviour
 
         if (m_eMtlType == ShadowMaterial.SM_ATLAS)
         {
-            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex)].Set(miliIndex / 4.0f, 0);
-            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 1].Set(miliIndex / 4.0f, 1);
-            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 2].Set((miliIndex + 1) / 4.0f, 1);
-            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 3].Set((miliIndex + 1) / 4.0f, 0);
+            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex)].Set(miliIndex / COUNT_PER_TEXTURE, 0);
+            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 1].Set(miliIndex / COUNT_PER_TEXTURE, 1);
+            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 2].Set((miliIndex + 1) / COUNT_PER_TEXTURE, 1);
+            m_UVTemp[GetUVIndexByShadowIndex(shadowIndex) + 3].Set((miliIndex + 1) / COUNT_PER_TEXTURE, 0);
         }
         else if (m_eMtlType == ShadowMaterial.SM_TEXTURE)
         {
