@@ -8,7 +8,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J11: a battle under Engine frames, driven by a Lua script through the cs.* battle exports, and
+    // A battle under Engine frames, driven by a Lua script through the cs.* battle exports, and
     // the rules it rests on (arrow budget, soldier states) through Battlefield's own API.
     [Collection("Engine")]
     public class BattleTests : IDisposable
@@ -123,7 +123,7 @@ namespace VALSANEX.Tests
             return m_bf.GetWarriors().GetWarriorByGlobalID(gid);
         }
 
-        // The battle script: Lua's side of J11, calling the cs.* battle exports; its Update ends each frame.
+        // The battle script: Lua's side of the battle, calling the cs.* battle exports; its Update ends each frame.
         private const string BattleLua = @"
 local entry = new_entry('battle')
 function entry.Update(frame, time, realTime, delta) cs.OnFrameEnd() end

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J26 UI widgets and J27 scene/FX components, run by Engine frames as the scenes attach them.
+    // UI widgets and scene/FX components, run by Engine frames as the scenes attach them.
     [Collection("Engine")]
     public class ComponentsTests : IDisposable
     {
@@ -44,7 +44,7 @@ namespace VALSANEX.Tests
             }
         }
 
-        // J26: button press scale and cooldown, slider fill, depth offset, FOV and image fit to the screen,
+        // Button press scale and cooldown, slider fill, depth offset, FOV and image fit to the screen,
         // the drag-panel window, a box blur, a pinch and label shadows.
         [Fact]
         public void UiWidgetsFollowPressSlideScreenAndScroll()
@@ -177,7 +177,7 @@ namespace VALSANEX.Tests
             Assert.Empty(m_faults);
         }
 
-        // J26: a vertical scroll view of 10 items in 3 visible rows (+1 spare) loads its 4 cells a few per
+        // A vertical scroll view of 10 items in 3 visible rows (+1 spare) loads its 4 cells a few per
         // frame, then recycles them as it moves to the end.
         [Fact]
         public void ScrollViewLoadsItsCellsAndRecyclesThemWhenMoved()
@@ -216,7 +216,7 @@ namespace VALSANEX.Tests
             Assert.Empty(m_faults);
         }
 
-        // J27: motion, timers and FX components over frames.
+        // Motion, timers and FX components over frames.
         [Fact]
         public void SceneComponentsMoveTimeAndPlayOverFrames()
         {

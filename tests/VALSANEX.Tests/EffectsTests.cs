@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J12 battle camera, J13 battle effects, J19 effect exports: first-commit code under Engine frames,
+    // The battle camera, battle effects and effect exports: first-commit code under Engine frames,
     // with the real Game, Battlefield and ScriptMgr where the code reaches them.
     [Collection("Engine")]
     public class EffectsTests : IDisposable

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // The maths rules the battle and map jobs rest on, through first-commit code.
+    // The maths rules the battle and the map rest on, through first-commit code.
     public class GeometryTests
     {
         private static void Near(Vector3 expected, Vector3 actual)

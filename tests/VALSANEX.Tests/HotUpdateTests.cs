@@ -11,7 +11,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J2/J8: the hot update against the real content server (in-process, a free port, a temp content folder):
+    // The hot update against the real content server (in-process, a free port, a temp content folder):
     // the list diff, the checksum check of a download and the version compare.
     [Collection("Engine")]
     public class HotUpdateTests : IDisposable

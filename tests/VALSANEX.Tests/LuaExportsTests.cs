@@ -14,7 +14,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J20–J23 from Lua: the real ScriptMgr with cs registered calls the sound, quality, SDK and web exports.
+    // From Lua: the real ScriptMgr with cs registered calls the sound, quality, SDK and web exports.
     [Collection("Engine")]
     public class LuaExportsTests : LuaTestBase
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J9/J10/J18: the real ScriptMgr reading its scripts the way the game does (the debug folder, then
+    // The real ScriptMgr reading its scripts the way the game does (the debug folder, then
     // lua.uab under the persistent uab folder); the scripts are the test's input, packed into that lua.uab.
     [Collection("Engine")]
     public class LuaTests : LuaTestBase

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J14 from the map data the project ships (data/Resources/WildCity/chunk.json: one building, on tile 4,4).
+    // The tiled world map from the map data the project ships (data/Resources/WildCity/chunk.json: one building, on tile 4,4).
     [Collection("Engine")]
     public class MapDataTests : IDisposable
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J23 voice upload, J24 pool roots and J25 config tables: a recorded clip posted from Lua to the
+    // Voice upload, pool roots and config tables: a recorded clip posted from Lua to the
     // upload server, a pool deleted and made again from Lua, and every table GlobalRes loads.
     [Collection("Engine")]
     public class MediaPoolTableTests : LuaTestBase

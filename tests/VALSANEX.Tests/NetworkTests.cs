@@ -9,7 +9,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J4/J5/J6: the game-server framing (NetworkSystem over NetTransfer, and the older NetReciever),
+    // The game-server framing (NetworkSystem over NetTransfer, and the older NetReciever),
     // Lua's cs.Send, the loss of the link, the login refused by the sign-in stand-in, and a battle-server
     // round trip over UDP. Game runs under Engine frames; the Lua entry below is the input.
     [Collection("Engine")]

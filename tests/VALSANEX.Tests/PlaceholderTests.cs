@@ -35,7 +35,7 @@ namespace VALSANEX.Tests
             Engine.Reset();
         }
 
-        // J3/J4: three servers in the server info; the second picked in the list is shown and logged in to.
+        // Three servers in the server info; the second picked in the list is shown and logged in to.
         [Fact]
         public void TheServerPickedInTheListIsShownAndTheLoginGoesToIt()
         {
@@ -71,7 +71,7 @@ namespace VALSANEX.Tests
             Assert.Equal(2, (int)JsonMapper.ToObject(PlayerPrefs.GetString("login_info"))["server_id"]);
         }
 
-        // J8: a placeholder file gives the component, its named child and its serialized value; a downloaded
+        // A placeholder file gives the component, its named child and its serialized value; a downloaded
         // bundle's .prefab entry for the same path is read the same way and takes its place.
         [Fact]
         public void APrefabComesFromItsDataFileOrFromABundleEntry()
@@ -96,7 +96,7 @@ namespace VALSANEX.Tests
             Assert.NotNull(logo.transform.Find("frame/title").GetComponent<UILabel>());
         }
 
-        // J15: the city plate's placeholder carries the UIScript that CreateCityUI hands the city id.
+        // The city plate's placeholder carries the UIScript that CreateCityUI hands the city id.
         [Fact]
         public void CreateCityUIFromLuaPlacesThePlateOverItsCity()
         {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J7: RemoteCtrl against the remote-debug stand-in on free ports (the client's settings name them):
+    // RemoteCtrl against the remote-debug stand-in on free ports (the client's settings name them):
     // it registers, its log lines reach the server, and a typed download overrides a Lua file that
     // ScriptMgr then loads. The Lua text below is the built-in one; the served file is the override.
     [Collection("Engine")]

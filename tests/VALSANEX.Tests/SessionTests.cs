@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // Issue 13: a scene loaded over frames, a new device's start, a code bundle updated between two logins of
+    // A scene loaded over frames, a new device's start, a code bundle updated between two logins of
     // one session, the UI-only scene; the game against the content server as StartTests starts it.
     [Collection("Engine")]
     public class SessionTests : IDisposable

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // Jobs the engine, binding and web stand-ins held back (issue 12): a UIScript added from Lua, picking
+    // What the engine, binding and web stand-ins do for the game: a UIScript added from Lua, picking
     // through the colliders, a file:// texture, the mobile-data download confirmation, many values pushed.
     [Collection("Engine")]
     public class StandInJobsTests : LuaTestBase

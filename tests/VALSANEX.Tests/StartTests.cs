@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J1/J2: the start as the Player runs it, with no server to reach; J3: the login screen against the content server.
+    // The start as the Player runs it, with no server to reach; the login screen against the content server.
     public class StartTests : IDisposable
     {
         public StartTests()

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J28: public utilities of the first commit.
+    // Public utilities of the first commit.
     public class UtilityTests
     {
         [Fact]

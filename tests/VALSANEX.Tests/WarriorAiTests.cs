@@ -4,7 +4,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J11: the AI type of each warrior's units, chosen by BattleFormationManager's rule from what Lua
+    // The AI type of each warrior's units, chosen by BattleFormationManager's rule from what Lua
     // sends (AddWarrior's is_wall and key, the militype config), and a wall acting on its own states.
     [Collection("Engine")]
     public class WarriorAiTests : IDisposable

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J14/J15/J17 from Lua: the real ScriptMgr with cs registered; the Lua text is the test's input.
+    // From Lua: the real ScriptMgr with cs registered; the Lua text is the test's input.
     [Collection("Engine")]
     public class WorldLuaTests : IDisposable
     {
@@ -49,7 +49,7 @@ namespace VALSANEX.Tests
             go.transform.rotation = Quaternion.LookRotation(lookAt - pos);
         }
 
-        // J14: map blocks and buildings occupy tiles; buildings in view load, report to Lua and take clicks.
+        // Map blocks and buildings occupy tiles; buildings in view load, report to Lua and take clicks.
         [Fact]
         public void TiledMapOccupancyLoadsBuildingsInViewAndForwardsClicks()
         {
@@ -126,7 +126,7 @@ function entry.building() return cs.GetUserPropGameObject(1001) end");
             Assert.NotNull(mgr.CallLua("building"));
         }
 
-        // J15: roads between the scene's cities; a troop made, set off and followed from Lua.
+        // Roads between the scene's cities; a troop made, set off and followed from Lua.
         [Fact]
         public void CrossServerPathsAndTroopsFromLua()
         {
@@ -168,7 +168,7 @@ function entry.exit() cs.ClearCharacter(7) cs.CrossServerBattleExit() end");
             Assert.Null(mgr.CallLua("pos", 0.5));
         }
 
-        // J16/J17: scene objects made and placed from Lua; the city camera switched to its close view and back.
+        // Scene objects made and placed from Lua; the city camera switched to its close view and back.
         [Fact]
         public void SceneObjectsAndTheFiefCameraFromLua()
         {

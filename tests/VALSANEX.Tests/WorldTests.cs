@@ -8,7 +8,7 @@ using Xunit;
 
 namespace VALSANEX.Tests
 {
-    // J14-J17, J25-J27: the world map, the cross-server map, config tables and scene components.
+    // The world map, the cross-server map, config tables and scene components.
     [Collection("Engine")]
     public class WorldTests : IDisposable
     {
@@ -23,7 +23,7 @@ namespace VALSANEX.Tests
             Engine.Reset();
         }
 
-        // J25: GlobalRes reads the common table ("type;value" records) once; cost calculators; typed prefs.
+        // GlobalRes reads the common table ("type;value" records) once; cost calculators; typed prefs.
         [Fact]
         public void ConfigTablesCostCalculatorsAndTypedPrefs()
         {
@@ -47,7 +47,7 @@ namespace VALSANEX.Tests
             Assert.Equal(12, config.GetInt(ConfigSystem.ConfigType.Account_GameServerID));
         }
 
-        // J15: the roads between the scene's cities, and a troop marching them at its speed.
+        // The roads between the scene's cities, and a troop marching them at its speed.
         [Fact]
         public void CrossServerTroopMarchesAlongTheRoadsBetweenCities()
         {
@@ -88,7 +88,7 @@ namespace VALSANEX.Tests
             paths.Clear();
         }
 
-        // J26/J27: a checkbox clicked, quality groups, a delayed prefab loader, render queues, power saving.
+        // A checkbox clicked, quality groups, a delayed prefab loader, render queues, power saving.
         [Fact]
         public void CheckboxQualityGroupsDelayedPrefabLoadAndRenderQueue()
         {
@@ -142,7 +142,7 @@ namespace VALSANEX.Tests
             Assert.Equal(new Vector3(2, 0, 0), loader.transform.GetChild(1).localPosition);
         }
 
-        // J27: a patrolling NPC loads near the camera, walks its path, hides for the interval, comes back.
+        // A patrolling NPC loads near the camera, walks its path, hides for the interval, comes back.
         [Fact]
         public void PatrolNpcWalksItsPathAndHidesBetweenLaps()
         {
