@@ -15,7 +15,7 @@ namespace VALSANEX.Tests
     // What the engine, binding and web stand-ins do for the game: a UIScript added from Lua, picking
     // through the colliders, a file:// texture, the mobile-data download confirmation, many values pushed.
     [Collection("Engine")]
-    public class StandInJobsTests : LuaTestBase
+    public class StandInTests : LuaTestBase
     {
         private readonly string _oldNetwork = Environment.GetEnvironmentVariable("VALSANEX_NETWORK");
 
@@ -32,16 +32,16 @@ namespace VALSANEX.Tests
             base.Dispose();
         }
 
-        // Boots "bootstrap_jobs": an entry whose cs(name, ...) calls cs[name](...), with the given functions.
+        // Boots "bootstrap_standin": an entry whose cs(name, ...) calls cs[name](...), with the given functions.
         private static ScriptMgr Boot(string body, params string[] more)
         {
             string[] scripts = new string[more.Length + 2];
-            scripts[0] = "bootstrap_jobs";
-            scripts[1] = "calls = {}\nlocal entry = new_entry('jobs')\nfunction entry.cs(name, ...) return cs[name](...) end\n" + body + "\nreturn entry";
+            scripts[0] = "bootstrap_standin";
+            scripts[1] = "calls = {}\nlocal entry = new_entry('standin')\nfunction entry.cs(name, ...) return cs[name](...) end\n" + body + "\nreturn entry";
             more.CopyTo(scripts, 2);
             LuaUab.Write(scripts);
             ScriptMgr mgr = ScriptMgr.Instance();
-            Assert.True(mgr.Init("bootstrap_jobs"));
+            Assert.True(mgr.Init("bootstrap_standin"));
             return mgr;
         }
 
@@ -61,17 +61,17 @@ namespace VALSANEX.Tests
             ScriptMgr mgr = Boot(@"
 function entry.add(go)
     local ui = cs.AddComponent(go, 'UIScript')
-    ui.m_kUiScriptFile = 'ui_jobs'
+    ui.m_kUiScriptFile = 'ui_standin'
     ui:Reload()
 end
-function entry.calls() return table.concat(calls, ' ') end", "ui_jobs", @"
+function entry.calls() return table.concat(calls, ' ') end", "ui_standin", @"
 local ui = {}
 function ui.Awake(go) calls[#calls + 1] = 'Awake:' .. go.name end
 function ui.Start(go) calls[#calls + 1] = 'Start' end
 return ui");
-            mgr.CallLua("add", new GameObject("UI_Jobs"));
+            mgr.CallLua("add", new GameObject("UI_StandIn"));
             Engine.Step(0.02f);
-            Assert.Equal("Awake:UI_Jobs Start", mgr.CallLua("calls"));
+            Assert.Equal("Awake:UI_StandIn Start", mgr.CallLua("calls"));
         }
 
         [Fact]
