@@ -62,10 +62,7 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
         getMsg();
         if (lastBytes != null)
         {
-            byte[] msg = new byte[dataBuffer.Length + lastBytes.Length];
-            dataBuffer.CopyTo(msg, 0);
-            lastBytes.CopyTo(msg, dataBuffer.Length);
-            dataBuffer = msg;
+            appendMsg(lastBytes);
             lastBytes = null;
         }
         transfer = null;
@@ -121,7 +118,11 @@ public class NetworkSystem : VALSANEX.Singleton<NetworkSystem>
         if (null == transfer)
             return;
 
-        byte[] bytes = transfer.Receive();
+        appendMsg(transfer.Receive());
+    }
+
+    private void appendMsg(byte[] bytes)
+    {
         byte[] msg = new byte[dataBuffer.Length + bytes.Length];
         dataBuffer.CopyTo(msg, 0);
         bytes.CopyTo(msg, dataBuffer.Length);
