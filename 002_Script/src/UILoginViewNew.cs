@@ -627,8 +627,7 @@ public class UILoginViewNew : MonoBehaviour
 
     void OnClickServerList(GameObject go)
     {
-        m_bShowServerList = m_kSelectServer != null && m_kSelectServer.activeSelf;
-        _SetShowServerList(!m_bShowServerList);
+        _SetShowServerList(m_kSelectServer == null || !m_kSelectServer.activeSelf);
     }
 
     void _SetShowServerList(bool bShow)
