@@ -103,17 +103,24 @@ return entry";
             return done();
         }
 
-        [Fact]
-        public void SplitAndJoinedFramesReachLuaInOrderAndLuaSendReachesTheServer()
+        // NetworkSystem connected to a listener of its own on a free port; the server's side of the link.
+        private static TcpClient ConnectToANewServer()
         {
             TcpListener server = new TcpListener(IPAddress.Loopback, 0);
             server.Start();
             bool connected = false;
             NetworkSystem.Instance().ConnectServer("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, () => connected = true);
-            using (TcpClient client = server.AcceptTcpClient())
+            TcpClient client = server.AcceptTcpClient();
+            server.Stop();
+            Assert.True(StepUntil(() => connected));
+            return client;
+        }
+
+        [Fact]
+        public void SplitAndJoinedFramesReachLuaInOrderAndLuaSendReachesTheServer()
+        {
+            using (TcpClient client = ConnectToANewServer())
             {
-                server.Stop();
-                Assert.True(StepUntil(() => connected));
                 NetworkStream stream = client.GetStream();
                 byte[] a = Frame(301, "first");
                 byte[] bc = Join(a, Frame(302, "second"), Frame(303, "third"));
@@ -139,14 +146,8 @@ return entry";
         [Fact]
         public void FramesBeyondTheReceiveBuffersAllReachLuaAndTheLinkStaysUp()
         {
-            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
-            server.Start();
-            bool connected = false;
-            NetworkSystem.Instance().ConnectServer("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, () => connected = true);
-            using (TcpClient client = server.AcceptTcpClient())
+            using (TcpClient client = ConnectToANewServer())
             {
-                server.Stop();
-                Assert.True(StepUntil(() => connected));
                 // 10 frames of 30000 bytes, more than twice NetworkDef.ms_nBufferSize, before the client steps again.
                 string body = new string('x', 30000 - 10);
                 string expected = "";
