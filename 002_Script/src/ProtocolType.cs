@@ -1054,8 +1054,8 @@ public enum ProtocolType
 	
 	//联盟长与跨服之间的协议
 	SS_LTM_INFO_BEGIN = 9201,		//消息头部
-	SS_LTM_REQ_CREATE_GROUP = 9102,	//联盟长请求创建国家
-	SS_LTM_RLT_CREATE_GROUP = 9102,	//联盟长创建国家回复
+	SS_LTM_REQ_CREATE_GROUP = 9202,	//联盟长请求创建国家
+	SS_LTM_RLT_CREATE_GROUP = 9203,	//联盟长创建国家回复
 	#endregion
 	
 	#region equipment baofa
